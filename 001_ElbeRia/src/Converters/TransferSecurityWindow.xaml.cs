@@ -1,0 +1,174 @@
+using ElbeRia.Models;
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Converters
+{
+    /// <summary>
+    /// Interaction logic for TransferSecurityWindow.xaml
+    /// </summary>
+    public partial class TransferSecurityWindow : Window
+    {
+        public TransferSecurityWindow()
+        {
+            InitializeComponent();
+
+            var _o_Settings = DataStore.Get<FBSettings>();
+            UseHTTPS = _o_Settings.FileTransferHttps;
+            HttpsSecurity = _o_Settings.HttpsSecurityProtocol;
+            SendExpect100Continue = _o_Settings.SendExpect100Continue;
+
+            this.DataContext = this;
+        }
+
+        public TransferSecurityWindow(FBSettings _m_Settings)
+        {
+            InitializeComponent();
+
+            UseHTTPS = _m_Settings.FileTransferHttps;
+            HttpsSecurity = _m_Settings.HttpsSecurityProtocol;
+            SendExpect100Continue = _m_Settings.SendExpect100Continue;
+
+            this.DataContext = this;
+        }
+
+
+
+
+        public static readonly DependencyProperty UseHttpsProperty = DependencyProperty.Register("UseHTTPS", typeof(bool), typeof(TransferSecurityWindow), new PropertyMetadata(true));
+        public static readonly DependencyProperty HttpsSecurityProperty = DependencyProperty.Register("HttpsSecurity", typeof(SecurityProtocolType), typeof(TransferSecurityWindow), new PropertyMetadata(SecurityProtocolType.Tls));
+        public static readonly DependencyProperty SendExpect100ContinueProperty = DependencyProperty.Register("SendExpect100Continue", typeof(bool), typeof(TransferSecurityWindow), new PropertyMetadata(false));
+
+
+
+        public bool UseHTTPS
+        {
+            get { return (bool)GetValue(UseHttpsProperty); }
+            set { SetValue(UseHttpsProperty, value); }
+        }
+
+        public SecurityProtocolType HttpsSecurity
+        {
+            get { return (SecurityProtocolType)GetValue(HttpsSecurityProperty); }
+            set { SetValue(HttpsSecurityProperty, value); }
+        }
+
+        public bool SendExpect100Continue
+        {
+            get { return (bool)GetValue(SendExpect100ContinueProperty); }
+            set { SetValue(SendExpect100ContinueProperty, value); }
+        }
+
+
+        bool _closeOnlyOnOk;
+
+
+
+        private bool CloseOnlyOnOk() { return _closeOnlyOnOk; }
+        private void SetCloseOnlyOnOk(bool value) { _closeOnlyOnOk = value; }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            this.DialogResult = CloseOnlyOnOk();
+        }
+
+        private void btnTest_Click(object sender, RoutedEventArgs e)
+        {
+            var _o_Settings = DataStore.Get<FBSettings>();
+
+            var _o_Option = new ConnectionTester.ConnectionTestOption()
+            {
+                UseHTTPS = _o_Settings.FileTransferHttps,
+                HttpsSecurity = _o_Settings.HttpsSecurityProtocol,
+                TestPostRequest = true,
+                SendExpect100Continue = _o_Settings.SendExpect100Continue
+            };
+
+            new System.Threading.Thread(() => CheckTransferSecurity(_o_Option)).Start();
+            this.IsEnabled = false;
+        }
+
+        private void btnReview_Click(object sender, RoutedEventArgs e)
+        {
+            new System.Threading.Thread(TestCurrentConfig).Start();
+            this.IsEnabled = false;
+        }
+
+        public Dictionary<SecurityProtocolType, string> ProtocolNames
+        {
+            get
+            {
+                return new Dictionary<SecurityProtocolType, string>()
+                    {
+                        { SecurityProtocolType.Tls, "TLS" },
+                        { SecurityProtocolType.Ssl3, "SSL" }
+                    };
+            }
+        }
+
+
+
+
+
+        private void CheckTransferSecurity(ConnectionTester.ConnectionTestOption _o_Option)
+        {
+
+
+            var _b_Result = ConnectionTester.Instance().TestConnection(_o_Option);
+
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                this.IsEnabled = true;
+                MessageBox.Show(this, (_b_Result
+                            ? "Transfer configuration is ok."
+                            : "Transfer configuration is not ok!\nCheck server configuration, you must accept https connections."
+                    ), "Transfer Configuration Test", MessageBoxButton.OK, _b_Result ? MessageBoxImage.Information : MessageBoxImage.Warning);
+            }));
+        }
+
+
+
+        private void TestCurrentConfig()
+        {
+
+
+            var _o_Option = ConnectionTester.Instance().GetWorkingOption();
+
+            var _b_Result = _o_Option != null;
+
+            var _s_Text = _b_Result
+                ? "ElbeRia can transfer files with these security settings!\n"
+                    + "HTTPS: " + (_o_Option.UseHTTPS ? "yes" : "no")
+                    + "\nSecurity protocol: " + (_o_Option.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "SSL")
+                    + "\nSend Expect 100-Continue: " + (_o_Option.SendExpect100Continue ? "yes" : "no")
+                    + "\n\nDo you want to apply these settings as current settings?"
+                : "ElbeRia cannot transfer files with these security settings!\nDo you want to apply these settings as current settings?";
+
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+
+                this.IsEnabled = true;
+
+                var _r_Result = MessageBox.Show(this, _s_Text, string.Empty, _b_Result ? MessageBoxButton.YesNo :  MessageBoxButton.OK, _b_Result ? MessageBoxImage.Question : MessageBoxImage.Warning);
+
+                if(_r_Result == MessageBoxResult.Yes)
+                {
+                    SendExpect100Continue = _o_Option.SendExpect100Continue;
+                    HttpsSecurity = _o_Option.HttpsSecurity;
+                    UseHTTPS = _o_Option.UseHTTPS;
+                }
+
+            }));
+        }
+
+        private void btn_OK_Click(object sender, RoutedEventArgs e)
+        {
+            SetCloseOnlyOnOk(true);
+            DialogResult = true;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Converters
+{
+    public class UploadStatusToVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            var _typ_Status = (ElbeRia.Core.ItemUploadStatus)value;
+
+            switch (_typ_Status)
+            {
+                case default(ElbeRia.Core.ItemUploadStatus):
+                    return Visibility.Visible;
+                case ElbeRia.Core.ItemUploadStatus.Uploading:
+                    return Visibility.Visible;
+                default:
+                    break;
+            }
+
+            return Visibility.Hidden;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

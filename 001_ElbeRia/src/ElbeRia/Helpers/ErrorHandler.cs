@@ -1,0 +1,68 @@
+using System;
+using System.Windows;
+using ElbeRia.Helpers.BugReporting;
+using System.Diagnostics;
+
+namespace ElbeRia.Helpers
+{
+    public static class ErrorHandler
+    {
+        /// <summary>
+        /// With a null argument, GetType throws and the catch returns "null". The type name starts
+        /// the text, so the first exception always follows a blank line.
+        /// </summary>
+        public static string GetExceptionMessage(Exception exIncoming)
+        {
+            try
+            {
+                string message = exIncoming.GetType() + "";
+                Exception ex = exIncoming;
+                int exLevel = 0;
+                while (ex != null)
+                {
+                    if (!string.IsNullOrEmpty(message))
+                        message += "\n\n";
+                    message += ex.Message + "\n" + ex.StackTrace;
+                    string tabs = "\n";
+                    for (int i = 0; i < exLevel; i++)
+                        tabs += "\t";
+                    // This re-indents the whole text built so far, so indentation adds up. With
+                    // one inner exception, every line break in the result is followed by one tab.
+                    message = message.Replace("\n", tabs);
+                    ex = ex.InnerException;
+                    exLevel++;
+                }
+
+                return message;
+            }
+            catch
+            {
+                return exIncoming == null ? "null" : exIncoming.Message;
+            }
+        }
+
+        /// <summary>
+        /// silent skips the message box. noMessage skips the bug report queue. The error is always
+        /// passed to the log.
+        /// </summary>
+        public static void WriteError(Exception ex, bool silent = false, bool noMessage = false)
+        {
+            string message = GetExceptionMessage(ex);
+
+            if (!silent)
+            {
+                MessageBox.Show(message, "Exception: " + ex.GetType(), MessageBoxButton.OK,
+                    MessageBoxImage.Warning);
+            }
+
+
+            try
+            {
+                Logger.LogError(message);
+            }
+            catch { }
+            if (!noMessage)
+                BugQueue.Instance.EnqueueException(ex);
+        }
+    }
+}

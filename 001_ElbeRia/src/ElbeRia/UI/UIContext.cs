@@ -1,0 +1,63 @@
+using PostSharp.Patterns.Contracts;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media;
+
+namespace ElbeRia.UI
+{
+    public class UIContext
+    {
+        static Lazy<UIContext> __lazy = new Lazy<UIContext>(() => new UIContext());
+        public static UIContext Instance { get { return __lazy.Value; } }
+
+        Window _resolverWindow;
+
+
+        private UIContext() 
+        {
+        }
+
+
+        public TaskScheduler UIScheduler { get; private set; }
+        public Application WpfApplication { get; private set; }
+
+        public void Init()
+        {
+            if (SynchronizationContext.Current == null)
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+
+            this.UIScheduler = TaskScheduler.FromCurrentSynchronizationContext();
+            Init(this.UIScheduler);
+
+            _resolverWindow = new Window();
+            _resolverWindow.AllowsTransparency = true;
+            _resolverWindow.Background = Brushes.Transparent;
+            _resolverWindow.WindowStyle = WindowStyle.None;
+            _resolverWindow.ShowActivated = false;
+            _resolverWindow.ShowInTaskbar = false;
+            _resolverWindow.Show();
+            _resolverWindow.Hide();
+        }
+
+        public void ExecuteOnUiThread(Delegate method, params object[] paramters)
+        {
+            _resolverWindow.Dispatcher.Invoke(method, paramters);
+        }
+
+        public void Init(TaskScheduler uiScheduler)
+        {
+            if (uiScheduler == null)
+                throw new ArgumentNullException("uiScheduler");
+
+            if ((this.WpfApplication = Application.Current) == null)
+            {
+                this.WpfApplication = new Application();
+                this.WpfApplication.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            }
+
+            this.UIScheduler = uiScheduler;
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using ElbeRia.Common.Helpers;
+
+namespace ElbeRia.OutlookAddin
+{
+	/// <summary>
+	/// Stored by member name, so renaming a member breaks saved files; Ask, the first member,
+	/// applies when no file exists.
+	/// </summary>
+	public enum ElbeRiaProcessOption
+	{
+		Ask,
+		Never,
+		Always,
+		AboveX
+	}
+
+	[Serializable]
+	public class Config
+	{
+		/// <summary>
+		/// Public only because XmlSerializer needs it; callers use Instance.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public Config() { }
+
+		private static readonly string __configFileName = "ElbeRiaAddin.xml";
+		private static readonly string __appDataFolderPath = Path.Combine(
+			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ElbeRia");
+		/// <summary>
+		/// Must stay below __appDataFolderPath, since static initializers run in text order.
+		/// </summary>
+		private static readonly string __configFilePath = Path.Combine(__appDataFolderPath, __configFileName);
+
+		private static Lazy<Config> __lazy = new Lazy<Config>(() =>
+		{
+			Config config = new Config();
+			LogManager.Instance().Info("Loading new config instance");
+			config.Reload();
+
+			return config;
+		});
+
+		public static Config Instance
+		{
+			get { return __lazy.Value; }
+		}
+
+		public ElbeRiaProcessOption AttachProcessOption { get; set; }
+
+		public int AttachMinimalSize { get; set; }
+
+		public void Save()
+		{
+			try
+			{
+				LogManager.Instance().Info("Saving config to disk {0}", __configFilePath);
+				if (!Directory.Exists(__appDataFolderPath))
+				{
+					LogManager.Instance().Info("ElbeRia folder in app data folder does not exist, creating");
+					Directory.CreateDirectory(__appDataFolderPath);
+				}
+
+				// FileMode.Create truncates, so no old XML trails a shorter document.
+				using (FileStream stream = new FileStream(__configFilePath, FileMode.Create, FileAccess.Write, FileShare.Read))
+				{
+					using (var xmlWriter = new XmlTextWriter(stream, Encoding.UTF8))
+					{
+						xmlWriter.Formatting = Formatting.Indented;
+						var x = new XmlSerializer(typeof(Config));
+						x.Serialize(xmlWriter, this);
+						xmlWriter.Flush();
+					}
+				}
+				LogManager.Instance().Info("Config file has been saved");
+			}
+			catch (Exception ex)
+			{
+				LogManager.Instance().Error("Error saving app config {0}", ex);
+			}
+		}
+
+		public void Reload()
+		{
+			try
+			{
+				LogManager.Instance().Info("Reloading config from disk {0}", __configFilePath);
+				if (!File.Exists(__configFilePath))
+				{
+					LogManager.Instance().Warning("Config file could not be loaded, file does not exist");
+					return;
+				}
+
+				using (FileStream stream = new FileStream(__configFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+				{
+					using (var xmlReader = new XmlTextReader(stream))
+					{
+						// A file carrying a DTD then throws; the catch logs it and current values
+						// stay.
+						xmlReader.DtdProcessing = DtdProcessing.Prohibit;
+						var serializer = new XmlSerializer(typeof(Config));
+
+						// A root of another type yields null, so Apply throws and the catch logs
+						// it, leaving values unchanged.
+						Config loadedConfig = serializer.Deserialize(xmlReader) as Config;
+						Apply(loadedConfig);
+					}
+				}
+				LogManager.Instance().Info("Config has been reloaded");
+			}
+			catch (Exception ex)
+			{
+				LogManager.Instance().Error("Error loading app config {0}", ex);
+			}
+		}
+
+		/// <summary>
+		/// Copies into this instance so holders of Instance see the change; a new setting must be
+		/// added here and in Clone.
+		/// </summary>
+		public void Apply(Config config)
+		{
+			if (config == null)
+				throw new ArgumentNullException("config");
+			try
+			{
+				LogManager.Instance().Info("Applying loaded config");
+
+				AttachProcessOption = config.AttachProcessOption;
+				AttachMinimalSize = config.AttachMinimalSize;
+			}
+			catch (Exception ex)
+			{
+				ErrorHandler.HandleException(ex);
+			}
+		}
+
+		public Config Clone()
+		{
+			return new Config()
+			{
+				AttachProcessOption = this.AttachProcessOption,
+				AttachMinimalSize = this.AttachMinimalSize,
+			};
+		}
+
+	}
+}
