@@ -6,6 +6,9 @@ using System.Windows.Input;
 
 namespace ElbeRia.Helpers
 {
+    public delegate bool CanExecuteDelegate(object parameter);
+    public delegate void ExecuteDelegate(object parameter);
+
     /// <summary>
     /// Assign anonymous methods to be checked and executed. E.g.:
     /// var cmd = new SimpleCommand(){

@@ -1,0 +1,11 @@
+namespace ElbeRia.Notifications
+{
+	/// <summary>
+	/// kind of notification the source view model makes
+	/// </summary>
+	enum UINotificationKind
+	{
+		CommonNotification,
+		ProgressNotification
+	}
+}
