@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using ElbeRia.Models;
-using ElbeRia.Core;
+using ElbeRia.Helpers;
 
 public sealed class ContactsViewModel
 {
@@ -9,6 +9,6 @@ public sealed class ContactsViewModel
     }
     public ObservableCollection<FBContact> GetSearchContacts()
     {
-       return DataStore.Get<FBContactsProvider>().SearchContacts;
+       return Singletons.Instance<FBContactsProvider>().SearchContacts;
     }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-using ElbeRia.Common.Commands;
-
 internal sealed class RelayCommand<T> : ICommand
 {
     private Action<T> executeHandler;

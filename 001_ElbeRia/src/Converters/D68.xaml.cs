@@ -1,11 +1,13 @@
 namespace Converters
 {
     using System.Linq;
+    using ElbeRia.Helpers;
+    using ElbeRia.Windows;
 
     /// <summary>
     /// Interaction logic for UploadWindow.xaml
     /// </summary>
-    public sealed partial class UploadWindow : ElbeRia.Common.UI.Windows.UnclosableWindow
+    public sealed partial class UploadWindow : ElbeRia.Controls.UnclosableWindow
     {
         public UploadWindow()
         {
@@ -44,7 +46,7 @@ namespace Converters
         private void OptionsButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // The modal dialog receives the item currently bound to this window.
-            new UploadOptionsWindow(GetItem()) {
+            new RecipientPickerWindow(GetItem()) {
                 WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen
             }.ShowDialog();
         }
@@ -139,10 +141,10 @@ namespace Converters
         {
             // The current item must be enqueued before SetItem replaces it. Otherwise the fresh
             // empty item would be queued.
-            DataStore.Get<ElbeRia.Core.Upload.UploadQueue>().Enqueue(GetItem());
+            Singletons.Instance<ElbeRia.Core.Upload.UploadQueue>().AddItem(GetItem());
             SetItem(new ElbeRia.Core.UploadItem());
-            if (DataStore.Get<ElbeRia.Models.FBSettings>().OpenQueueAfterSharing)
-                ElbeRia.Common.UI.Windows.UnclosableWindow.Instance<QueueWindow>().ShowWindow();
+            if (Singletons.Instance<ElbeRia.Models.FBSettings>().OpenQueueAfterSharing)
+                ElbeRia.Controls.UnclosableWindow.Instance<QueueWindow>().ShowWindow();
             base.HideWindow();
         }
 
@@ -184,7 +186,7 @@ namespace Converters
             InitializeComponent();
 
             // The window edits a clone, so Cancel leaves the passed contact unchanged.
-            this.DataContext = ViewModelFactory.Clone<ElbeRia.Models.FBContact>(contact);
+            this.DataContext = ObjectCopier.Clone<ElbeRia.Models.FBContact>(contact);
         }
 
         /// <summary>
@@ -200,7 +202,7 @@ namespace Converters
                 return;
             }
             // The edited clone is added, not the contact passed to the constructor.
-            DataStore.Get<ElbeRia.Models.FBContactsProvider>().AddToContactsList(contact);
+            Singletons.Instance<ElbeRia.Models.FBContactsProvider>().AddToContactsList(contact);
             Close();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using ElbeRia.Notifications.ViewModels;
 
 namespace Converters
 {
@@ -10,21 +11,21 @@ namespace Converters
     /// </summary>
     internal partial class GroupVisibilityWindow : Window
     {
-        NotificationCenter _o_ViewModel;
+        UINotificationsSourceViewModel _o_ViewModel;
 
         public GroupVisibilityWindow()
         {
             InitializeComponent();
 
-            this.SetViewModel(new NotificationCenter());
+            this.SetViewModel(new UINotificationsSourceViewModel());
         }
 
-        public NotificationCenter GetViewModel()
+        public UINotificationsSourceViewModel GetViewModel()
         {
             return _o_ViewModel;
         }
 
-        public void SetViewModel(NotificationCenter value)
+        public void SetViewModel(UINotificationsSourceViewModel value)
         {
             _o_ViewModel = value;
             this.DataContext = value;
@@ -36,7 +37,7 @@ namespace Converters
             if (e.NewSize.Height != 0)
                 return;
 
-            var _o_SizedItem = this.GetViewModel().Licenses.Where(o => o.Id == (Guid)(_g_Sender as Grid).Tag).FirstOrDefault();
+            var _o_SizedItem = this.GetViewModel().Notifications.Where(o => o.Id == (Guid)(_g_Sender as Grid).Tag).FirstOrDefault();
 
             if (_o_SizedItem == null)
                 return;

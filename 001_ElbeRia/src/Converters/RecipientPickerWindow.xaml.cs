@@ -1,4 +1,5 @@
 using ElbeRia.Core;
+using ElbeRia.Helpers;
 using ElbeRia.Models;
 using System;
 using System.Collections.Generic;
@@ -22,14 +23,14 @@ namespace Converters
             InitializeComponent();
             _o_Item = _o_UploadItem;
 
-            this.DataContext = DataStore.Get<FBContactsProvider>();
-            ContactsListBox.ItemsSource = DataStore.Get<FBContactsProvider>().SearchContacts;
-            DataStore.Get<FBContactsProvider>().FilterContacts();
+            this.DataContext = Singletons.Instance<FBContactsProvider>();
+            ContactsListBox.ItemsSource = Singletons.Instance<FBContactsProvider>().SearchContacts;
+            Singletons.Instance<FBContactsProvider>().FilterContacts();
         }
 
         private void btnReload_Click(object sender, RoutedEventArgs e)
         {
-            DataStore.Get<FBContactsProvider>().LoadContacts();
+            Singletons.Instance<FBContactsProvider>().LoadContacts();
             this.Activate();
         }
 
@@ -98,7 +99,7 @@ namespace Converters
             if (_o_Item.Recipients.Count(o => o.ToLower().Equals(_o_Contact.Email.ToLower())) == 0)
             {
                 _o_Item.Recipients.Add(_o_Contact.Email);
-                _o_Item.RaisePropertyChanged("Recipients");
+                _o_Item.NotifyPropertyChanged("Recipients");
             }
         }
 
@@ -115,7 +116,7 @@ namespace Converters
             if(_o_Item.Recipients.Count(o => o.ToLower().Equals(_o_Contact.Email.ToLower())) > 0)
             {
                 _o_Item.Recipients.Remove(_o_Item.Recipients.First(o => o.ToLower().Equals(_o_Contact.Email.ToLower())));
-                _o_Item.RaisePropertyChanged("Recipients");
+                _o_Item.NotifyPropertyChanged("Recipients");
             }
             
         }

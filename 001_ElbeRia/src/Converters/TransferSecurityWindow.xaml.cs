@@ -1,3 +1,4 @@
+using ElbeRia.Helpers;
 using ElbeRia.Models;
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ namespace Converters
         {
             InitializeComponent();
 
-            var _o_Settings = DataStore.Get<FBSettings>();
+            var _o_Settings = Singletons.Instance<FBSettings>();
             UseHTTPS = _o_Settings.FileTransferHttps;
             HttpsSecurity = _o_Settings.HttpsSecurityProtocol;
             SendExpect100Continue = _o_Settings.SendExpect100Continue;
@@ -78,7 +79,7 @@ namespace Converters
 
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
-            var _o_Settings = DataStore.Get<FBSettings>();
+            var _o_Settings = Singletons.Instance<FBSettings>();
 
             var _o_Option = new ConnectionTester.ConnectionTestOption()
             {

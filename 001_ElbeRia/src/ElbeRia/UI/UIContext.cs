@@ -1,4 +1,3 @@
-using PostSharp.Patterns.Contracts;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,9 +1,9 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using ElbeRia.Core;
 using ElbeRia.Core.Upload;
 using ElbeRia.Helpers;
-using ElbeRia.Settings;
 using ElbeRia.UI;
 using ElbeRia.Controls;
 
@@ -40,18 +40,18 @@ namespace ElbeRia.Windows
         {
             // Pinger events may be raised off the UI thread, and a dependency property must be set
             // on the thread that owns the window.
-            UIContext.Instance.ExecuteOnUiThread(() =>
+            UIContext.Instance.ExecuteOnUiThread(new Action(() =>
             {
                 NoConnection = true;
-            });
+            }));
         }
 
         void Pinger_RestoredConnection()
         {
-            UIContext.Instance.ExecuteOnUiThread(() =>
+            UIContext.Instance.ExecuteOnUiThread(new Action(() =>
             {
                 NoConnection = false;
-            });
+            }));
         }
 
         void dgUploadsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
