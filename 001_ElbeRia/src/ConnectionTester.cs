@@ -7,6 +7,7 @@ using System.IO;
 
 using ElbeRia.Models;
 using ElbeRia.Core;
+using ElbeRia.Helpers;
 using ElbeRia.Properties;
 
 /// <summary>
@@ -158,7 +159,7 @@ public sealed class ConnectionTester
     {
         try
         {
-            FBSettings allSettings = DataStore.Get<FBSettings>();
+            FBSettings allSettings = Singletons.Instance<FBSettings>();
 
             ServicePointManager.SecurityProtocol = settings.HttpsSecurity;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using ElbeRia.Common.Helpers;
+using ElbeRia.Helpers;
 using ElbeRia.Models;
 
 internal sealed class TimeoutWebClient : WebClient
@@ -31,7 +31,7 @@ internal sealed class TimeoutWebClient : WebClient
 
     protected override WebRequest GetWebRequest(Uri address)
     {
-        var settings = DataStore.Get<FBSettings>();
+        var settings = Singletons.Instance<FBSettings>();
         // SecurityProtocol is process-wide, so every request resets it for the whole application.
         // It must be set before the base class creates the request.
         ServicePointManager.SecurityProtocol = settings.HttpsSecurityProtocol;
@@ -84,7 +84,7 @@ internal sealed class TimeoutWebClient : WebClient
         }
         catch (Exception exception)
         {
-            ErrorHandler.HandleException(exception);
+            ErrorHandler.WriteError(exception);
             return null;
         }
     }

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElbeRia.Core;
-using ElbeRia.Common.Request;
 using ElbeRia.Core.Upload;
-using ElbeRia.Common.Helpers;
+using ElbeRia.Helpers;
 using System.Threading;
 
 public sealed partial class UploadProcessor : IUploadItemReceiver
@@ -75,7 +74,7 @@ public sealed partial class UploadProcessor : IUploadItemReceiver
                     body += completed ? ResMessageNoEmailSent : string.Format(ResMessageEmailSentTo, emails);
                     body += ResFileContentStatusNotifyEnd;
 
-                    MessageService.Instance().SendNotification(ResTitleStatusNotify, body);
+                    NotificationsHelper.Instance.MakeSimpleNotification(ResTitleStatusNotify, body);
                 }
             }
 
@@ -93,7 +92,7 @@ public sealed partial class UploadProcessor : IUploadItemReceiver
         }
         catch (Exception exception)
         {
-            ErrorHandler.HandleException(exception);
+            ErrorHandler.WriteError(exception);
             item.OverallStatus = ItemUploadStatus.Error;
             item.Status = ItemUploadStatus.Error;
             // The item is marked Error before rethrowing, so its state is recorded even if the
@@ -103,7 +102,7 @@ public sealed partial class UploadProcessor : IUploadItemReceiver
         finally
         {
             //Force notification
-            DataStore.Refresh<UploadQueue>();
+            Singletons.SaveSingleton<UploadQueue>();
         }
     }
 }

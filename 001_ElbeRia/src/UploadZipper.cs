@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using ElbeRia.Core;
-using ElbeRia.Common.Request;
 using ElbeRia.Core.Upload;
-using ElbeRia.Common.Helpers;
+using ElbeRia.Helpers;
 using System.IO;
 using System.Threading;
 
@@ -84,7 +83,7 @@ public sealed class UploadZipper
                 item.ZipFileSize = new FileInfo(zipFile).Length;
 
                 //Force notification
-                DataStore.Refresh<UploadQueue>();
+                Singletons.SaveSingleton<UploadQueue>();
             }
 
             return true;
@@ -95,7 +94,7 @@ public sealed class UploadZipper
         }
         catch (Exception exception)
         {
-            ErrorHandler.HandleException(exception);
+            ErrorHandler.WriteError(exception);
             return false;
         }
     }

@@ -51,8 +51,7 @@ namespace ElbeRia.Helpers
 
             if (!silent)
             {
-                MessageBox.Show(message, "Exception: " + ex.GetType(), MessageBoxButton.OK,
-                    MessageBoxImage.Warning);
+                ShowMessage(message, "Exception: " + ex.GetType());
             }
 
 
@@ -63,6 +62,24 @@ namespace ElbeRia.Helpers
             catch { }
             if (!noMessage)
                 BugQueue.Instance.EnqueueException(ex);
+        }
+
+        /// <summary>
+        /// Shows a warning box. Where no WPF can be loaded (no UI), the box is skipped and the error
+        /// path goes on.
+        /// </summary>
+        public static void ShowMessage(string message, string caption = "")
+        {
+            try
+            {
+                ShowMessageBox(message, caption);
+            }
+            catch { }
+        }
+
+        static void ShowMessageBox(string message, string caption)
+        {
+            MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
     }
 }

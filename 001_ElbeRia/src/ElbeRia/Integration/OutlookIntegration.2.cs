@@ -11,7 +11,6 @@ using ElbeRia.Models;
 using ElbeRia.Models.Handler;
 using ElbeRia.Models.Messages;
 using ElbeRia.Windows;
-using ElbeRia.Extensions;
 using System.Collections.Generic;
 
 namespace ElbeRia.Integration
@@ -41,7 +40,7 @@ namespace ElbeRia.Integration
 					Subject = subject,
 					MessageBody = "",
 					Sender = sender,
-					Recipients = recipientsString.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList()
+					Recipients = recipientsString.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList()
 				};
 
 				// Every server step must succeed in order: file name, then download link, then
@@ -74,7 +73,7 @@ namespace ElbeRia.Integration
 
 				// The queue is updated on the send window's dispatcher thread, since it may be
 				// bound to the UI.
-				UnclosableWindow.Instance<SendFilesWindow>().Dispatcher.Invoke(new Action(() => Singletons.Instance<UploadQueue>().AddItem(uploadItem)));
+				UnclosableWindow.Instance<Converters.UploadWindow>().Dispatcher.Invoke(new Action(() => Singletons.Instance<UploadQueue>().AddItem(uploadItem)));
 
 				return uploadItem.RemoteFileUrl.AbsoluteUri;
 			}

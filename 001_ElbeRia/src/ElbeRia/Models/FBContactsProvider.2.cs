@@ -85,7 +85,7 @@ namespace ElbeRia.Models
             catch (System.Exception e)
             {
                 ErrorHandler.WriteError(e, false, false);
-                System.Windows.MessageBox.Show("Error Occured during fetching Outlook contacts.");
+                ErrorHandler.ShowMessage("Error Occured during fetching Outlook contacts.");
             }
             // Runs even after a failure so the search list reflects whatever was gathered before
             // the exception.

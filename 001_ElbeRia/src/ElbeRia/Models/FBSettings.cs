@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Net;
-using ElbeRia.Common.Helpers;
 using ElbeRia.Core;
 using ElbeRia.Helpers;
 using ElbeRia.Properties;
@@ -13,14 +12,14 @@ using Converters;
 namespace ElbeRia.Models
 {
 	/// <summary>
-	/// Stored encrypted in FBSettings.xml. Through IOverridable, another instance can impose server
+	/// Stored encrypted in FBSettings.xml. Through IOverrideProperties, another instance can impose server
 	/// and company values via OverrideProperties.
 	/// </summary>
 	[Singleton("FBSettings.xml")]
 	[XmlType("FBSettings")]
-	[Override]
-	[Encrypted]
-	public class FBSettings : IOverridable, ICloneable
+	[OverrideProperties]
+	[CryptoSerializable]
+	public class FBSettings : IOverrideProperties, ICloneable
 	{
 		#region Enums
 
@@ -171,7 +170,7 @@ namespace ElbeRia.Models
 						// not to destroy Settings xml when File moves on HDD
 						if (!String.IsNullOrWhiteSpace(companyLogo))
 						{
-							File.Copy(companyLogo, Path.Combine(DataStore.GetStorageFolder<FBSettings>(), "logo.jpg"), true);
+							File.Copy(companyLogo, Path.Combine(Singletons.GetInstanceFileLocation<FBSettings>(), "logo.jpg"), true);
 
 
 						}
@@ -179,7 +178,7 @@ namespace ElbeRia.Models
 				}
 				catch (Exception ex)
 				{
-					ErrorHandler.HandleException(ex);
+					ErrorHandler.WriteError(ex);
 				}
 
 
@@ -193,7 +192,7 @@ namespace ElbeRia.Models
 		{
 			get
 			{
-				var filename = Path.Combine(DataStore.GetStorageFolder<FBSettings>(), "logo.jpg");
+				var filename = Path.Combine(Singletons.GetInstanceFileLocation<FBSettings>(), "logo.jpg");
 				if (!File.Exists(filename)) return string.Empty;
 				return filename;
 			}
@@ -275,13 +274,13 @@ namespace ElbeRia.Models
 		{
 			get
 			{
-				var settings = DataStore.Get<FBSettings>();
+				var settings = Singletons.Instance<FBSettings>();
 				// A start from Outlook counts as configured, even with no stored settings.
 				if (settings.StartedWithOutlook)
 				{
 					return true;
 				}
-				return DataStore.Exists<FBSettings>() && !String.IsNullOrEmpty(settings.SmtpPassword);
+				return Singletons.SingletoneFileExists<FBSettings>() && !String.IsNullOrEmpty(settings.SmtpPassword);
 			}
 		}
 
@@ -290,7 +289,7 @@ namespace ElbeRia.Models
 			get
 			{
 				// The same check, ignoring the Outlook flag.
-				return DataStore.Exists<FBSettings>() && !String.IsNullOrEmpty(DataStore.Get<FBSettings>().SmtpPassword);
+				return Singletons.SingletoneFileExists<FBSettings>() && !String.IsNullOrEmpty(Singletons.Instance<FBSettings>().SmtpPassword);
 			}
 		}
 
@@ -333,7 +332,7 @@ namespace ElbeRia.Models
 		/// credentials and proxy settings keep their own values. Contacts are reloaded afterwards.
 		/// An argument that is not FBSettings is ignored.
 		/// </summary>
-		public void OverrideProperties(IOverridable otherInstance)
+		public void OverrideProperties(IOverrideProperties otherInstance)
 		{
 			if (otherInstance is FBSettings)
 			{
@@ -354,7 +353,7 @@ namespace ElbeRia.Models
 
 				FileTransferHttps = fbSettings.FileTransferHttps;
 
-				ContactsIndex.ReloadContacts();
+				Singletons.Instance<FBContactsProvider>().LoadContacts();
 			}
 		}
 

@@ -3,7 +3,6 @@ namespace ElbeRia.Texmpltes {
     using ElbeRia.Data;
     using ElbeRia.Core;
     using ElbeRia.Models;
-    using ElbeRia.Services.FileUpload;
     using ElbeRia.Helpers;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "12.0.0.0")]

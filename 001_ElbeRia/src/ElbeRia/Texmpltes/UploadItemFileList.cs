@@ -4,7 +4,6 @@ namespace ElbeRia.Texmpltes {
     using ElbeRia.Data;
     using ElbeRia.Core;
     using ElbeRia.Models;
-    using ElbeRia.Services.FileUpload;
     using ElbeRia.Helpers;
     using System.IO;
     

@@ -90,7 +90,7 @@ namespace ElbeRia.Windows
         {
             var settings = Singletons.Instance<FBSettings>();
 
-            var testCase = new ConnectionTester.TestCase()
+            var testCase = new ConnectionTester.ConnectionTestOption()
             {
                 UseHTTPS = settings.FileTransferHttps,
                 HttpsSecurity =  settings.HttpsSecurityProtocol,
@@ -100,7 +100,7 @@ namespace ElbeRia.Windows
 
             new Thread(new ThreadStart(() =>
             {
-                var result = ConnectionTester.Instance.TestConnectionCase(testCase);
+                var result = ConnectionTester.Instance().TestConnection(testCase);
                 Dispatcher.Invoke(new Action(() =>
                 {
                     this.IsEnabled = true;
@@ -116,7 +116,7 @@ namespace ElbeRia.Windows
         {
             new Thread(new ThreadStart(() =>
             {
-                var testCase = ConnectionTester.Instance.FindBestOption();
+                var testCase = ConnectionTester.Instance().GetWorkingOption();
                 var success = testCase != null;
 
                 var msg = success ? "Found following successfull settings combination:" +
