@@ -125,8 +125,9 @@ namespace Microsoft.Office.Interop.Outlook
 			get;
 		}
 
-		[SpecialName]
-		void _VtblGap3_1();
+		[return: MarshalAs(UnmanagedType.Interface)]
+		[MethodImpl(MethodImplOptions.InternalCall), DispId(64243)]
+		ExchangeDistributionList GetExchangeDistributionList();
 
 		[DispId(64253)]
 		PropertyAccessor PropertyAccessor
