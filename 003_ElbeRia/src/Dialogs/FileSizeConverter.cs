@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Data;
+using ElbeRia.OutlookAddin.Helpers;
 
 namespace Dialogs
 {
@@ -15,7 +16,7 @@ namespace Dialogs
 				return null;
 			}
 
-			return SizeFormatter.SizeToString((long)value, null);
+			return Formatter.FormatDataSize((long)value, null);
 		}
 
 		public Object ConvertBack(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)

@@ -1,7 +1,6 @@
 using Actonica.Outlook.Shared;
 using Extensibility;
-using ElbeRia.Common;
-using ElbeRia.Common.Helpers;
+using ElbeRia.OutlookAddin.Helpers;
 using ElbeRia.Integration;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
@@ -42,7 +41,7 @@ namespace ElbeRia.OutlookAddin
                 // followed by Strings.MBytes.
                 tag = tag.Replace(ElbeRiaProcessOption.AboveX.ToString(), string.Concat(" ", Config.Instance.AttachMinimalSize, Strings.MBytes));
             }
-            return LocalizationHelper.gq().GetString(control.Id) + Strings.LBracket + tag + Strings.RBracket;
+            return LocalStrings.ResourceManager.GetString(control.Id) + Strings.LBracket + tag + Strings.RBracket;
         }
 
         /// <summary>
@@ -112,8 +111,8 @@ namespace ElbeRia.OutlookAddin
             bool old = true;
             try
             {
-                LogManager.az().Info("Open Settings Form from Outlook");
-                SettingsDialog settingsForm = new SettingsDialog(Config.Instance.Clone());
+                Logger.Instance.Log("Open Settings Form from Outlook");
+                SettingsWindow settingsForm = new SettingsWindow(Config.Instance.Clone());
                 if (control.Context is Inspector)
                 {
                     bool? result = settingsForm.ShowDialog();
@@ -269,7 +268,7 @@ namespace ElbeRia.OutlookAddin
                     ErrorHandler.HandleException(ex);
                     // Yes cancels the send. No returns true, and the mail goes out without a
                     // request link.
-                    return System.Windows.MessageBox.Show(Strings.MessageBox_CantConnectToService_text, string.Empty, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) != System.Windows.MessageBoxResult.Yes;
+                    return System.Windows.MessageBox.Show(Strings.MessageBox_CantConnectToServiceCancel_text, string.Empty, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Exclamation) != System.Windows.MessageBoxResult.Yes;
                 }
                 finally
                 {
@@ -332,15 +331,15 @@ namespace ElbeRia.OutlookAddin
 
         public string GetRibbonControlLabel(IRibbonControl control)
         {
-            return LocalizationHelper.gq().GetString(control.Id);
+            return LocalStrings.ResourceManager.GetString(control.Id);
         }
 
         public string GetRibbonControlScreentip(IRibbonControl control)
         {
-            string screentip = LocalizationHelper.gq().GetString(control.Id + "_Screentip");
+            string screentip = LocalStrings.ResourceManager.GetString(control.Id + "Tip");
             if (string.IsNullOrEmpty(screentip))
             {
-                screentip = LocalizationHelper.gq().GetString(control.Id);
+                screentip = LocalStrings.ResourceManager.GetString(control.Id);
             }
             return screentip;
         }
@@ -431,7 +430,7 @@ namespace ElbeRia.OutlookAddin
         public static string GetResourceText(string resourceName)
         {
             Assembly asm = Assembly.GetExecutingAssembly();
-            string[] resourceNames = ResourceNames.fp(asm);
+            string[] resourceNames = asm.GetManifestResourceNames();
             for (int i = 0; i < resourceNames.Length; ++i)
             {
                 // Resource names are compared ignoring case. An empty string is returned when none
@@ -458,7 +457,7 @@ namespace ElbeRia.OutlookAddin
             // These handlers only log.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
-            AppBootstrapper.gc().gh();
+            UIContext.Instance.Init();
             if (System.Windows.Application.Current != null)
             {
                 System.Windows.Application.Current.DispatcherUnhandledException += Application_DispatcherUnhandledException;
@@ -468,12 +467,12 @@ namespace ElbeRia.OutlookAddin
         
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            LogManager.az().Error("CurrentDomain.UnhandledException", e.ExceptionObject);
+            Logger.Instance.Log("CurrentDomain.UnhandledException {0}", e.ExceptionObject);
         }
 
         void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            LogManager.az().Error("Application.DispatcherUnhandledException", e.Exception);
+            Logger.Instance.Log("Application.DispatcherUnhandledException {0}", e.Exception);
         }
 
         /// <summary>
@@ -550,14 +549,14 @@ namespace ElbeRia.OutlookAddin
                 // and true goes on.
                 if (attachFilesOption == ElbeRiaProcessOption.Ask)
                 {
-                    ElberiaAttachForm form = new ElberiaAttachForm(attachInfoList);
+                    ConfirmationWindow form = new ConfirmationWindow(attachInfoList);
                     form.ShowDialog();
-                    bool? result = form.OKChecked;
+                    bool? result = form.ModalResult;
                     if (result.HasValue && result.Value)
                     {
-                        if (form.SaveOptions)
+                        if (form.RememberChoice)
                         {
-                            Config.Instance.Apply(form.GetAttachProcessOption());
+                            Config.Instance.Apply(form.Settings);
                             Config.Instance.Save();
                             attachFilesOption = Config.Instance.AttachProcessOption;
                         }
@@ -666,7 +665,7 @@ namespace ElbeRia.OutlookAddin
                                 }
                                 catch (Exception ex)
                                 {
-                                    LogManager.az().Warning("Exception while trying to send a request to upload files", ex);
+                                    Logger.Instance.Log("Exception while trying to send a request to upload files {0}", ex);
                                     // Button2 makes No the default. No cancels the send, and Yes
                                     // returns before anything is changed, so the mail goes out
                                     // with its attachments.
@@ -691,7 +690,7 @@ namespace ElbeRia.OutlookAddin
                                         SenderName = senderName,
                                         SenderAddress = senderEmailAddress,
                                         DownloadLink = result,
-                                        Files = Strings.HTMLTableStart + string.Join(Strings.HTMLTableSep, attachInfoList.ConvertAll<string>(a => a.FileName + Strings.LBracket + FileSizeFormatter.gn(a.FileSize, null) + Strings.RBracket).ToArray()) + Strings.HTMLTableEnd
+                                        Files = Strings.HTMLTableStart + string.Join(Strings.HTMLTableSep, attachInfoList.ConvertAll<string>(a => a.FileName + Strings.LBracket + Formatter.FormatDataSize(a.FileSize, null) + Strings.RBracket).ToArray()) + Strings.HTMLTableEnd
                                     };
 
                                 template.BuildSendFilesEmail();
@@ -763,7 +762,7 @@ namespace ElbeRia.OutlookAddin
                                 // Any failure while preparing the upload or rewriting the mail
                                 // lands here. No, the default, cancels the send, and Yes sends the
                                 // mail as it stands.
-                                LogManager.az().Warning("Exception while trying to send a request to upload files", ex);
+                                Logger.Instance.Log("Exception while trying to send a request to upload files {0}", ex);
                                 if (MessageBox.Show(
                                     Strings.MessageBox_CantSendAttachments_text,
                                     Strings.MessageBox_ElbeRiaFailure_caption,

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using ElbeRia.Common.Helpers;
+using ElbeRia.OutlookAddin.Helpers;
 
 namespace ElbeRia.OutlookAddin
 {
@@ -40,7 +40,7 @@ namespace ElbeRia.OutlookAddin
 		private static Lazy<Config> __lazy = new Lazy<Config>(() =>
 		{
 			Config config = new Config();
-			LogManager.Instance().Info("Loading new config instance");
+			Logger.Instance.Log("Loading new config instance");
 			config.Reload();
 
 			return config;
@@ -59,10 +59,10 @@ namespace ElbeRia.OutlookAddin
 		{
 			try
 			{
-				LogManager.Instance().Info("Saving config to disk {0}", __configFilePath);
+				Logger.Instance.Log("Saving config to disk {0}", __configFilePath);
 				if (!Directory.Exists(__appDataFolderPath))
 				{
-					LogManager.Instance().Info("ElbeRia folder in app data folder does not exist, creating");
+					Logger.Instance.Log("ElbeRia folder in app data folder does not exist, creating");
 					Directory.CreateDirectory(__appDataFolderPath);
 				}
 
@@ -77,11 +77,11 @@ namespace ElbeRia.OutlookAddin
 						xmlWriter.Flush();
 					}
 				}
-				LogManager.Instance().Info("Config file has been saved");
+				Logger.Instance.Log("Config file has been saved");
 			}
 			catch (Exception ex)
 			{
-				LogManager.Instance().Error("Error saving app config {0}", ex);
+				Logger.Instance.Log("Error saving app config {0}", ex);
 			}
 		}
 
@@ -89,10 +89,10 @@ namespace ElbeRia.OutlookAddin
 		{
 			try
 			{
-				LogManager.Instance().Info("Reloading config from disk {0}", __configFilePath);
+				Logger.Instance.Log("Reloading config from disk {0}", __configFilePath);
 				if (!File.Exists(__configFilePath))
 				{
-					LogManager.Instance().Warning("Config file could not be loaded, file does not exist");
+					Logger.Instance.Log("Config file could not be loaded, file does not exist");
 					return;
 				}
 
@@ -111,11 +111,11 @@ namespace ElbeRia.OutlookAddin
 						Apply(loadedConfig);
 					}
 				}
-				LogManager.Instance().Info("Config has been reloaded");
+				Logger.Instance.Log("Config has been reloaded");
 			}
 			catch (Exception ex)
 			{
-				LogManager.Instance().Error("Error loading app config {0}", ex);
+				Logger.Instance.Log("Error loading app config {0}", ex);
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace ElbeRia.OutlookAddin
 				throw new ArgumentNullException("config");
 			try
 			{
-				LogManager.Instance().Info("Applying loaded config");
+				Logger.Instance.Log("Applying loaded config");
 
 				AttachProcessOption = config.AttachProcessOption;
 				AttachMinimalSize = config.AttachMinimalSize;

@@ -6,7 +6,6 @@ namespace ElbeRia.OutlookAddin.Helpers
     using System.Threading;
     using System.Threading.Tasks;
 
-    using ElbeRia.Common.Helpers;
     using System.Windows.Media;
 
     internal class UIContext

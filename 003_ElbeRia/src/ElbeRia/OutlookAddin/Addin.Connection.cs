@@ -1,0 +1,57 @@
+using System;
+using ElbeRia.OutlookAddin.Helpers;
+using Extensibility;
+using OutlookApplication = Microsoft.Office.Interop.Outlook.Application;
+using SharedOutlookAddin = Actonica.Outlook.Shared.OutlookAddin;
+
+namespace ElbeRia.OutlookAddin
+{
+    public partial class Addin
+    {
+        #region IDTExtensibility2 Members
+
+        /// <summary>
+        /// Outlook hands over its application: errors go to the log, sent mails pass through
+        /// mySendItemEvent, and every new compose window gets an InspectorWrapper.
+        /// </summary>
+        void IDTExtensibility2.OnConnection(object Application, ext_ConnectMode ConnectMode, object AddInInst, ref Array custom)
+        {
+            try
+            {
+                ErrorHandler.LogExceptionRecord += LogExceptionRecord;
+                outlookApplication = (OutlookApplication)Application;
+                outlookApplication.ItemSend += mySendItemEvent;
+                SharedOutlookAddin.Instance.StartWrapping(outlookApplication, inspector => new InspectorWrapper(), OnWrappingSuccess);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleException(ex);
+            }
+        }
+
+        void IDTExtensibility2.OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom)
+        {
+            try
+            {
+                SharedOutlookAddin.Instance.StopWrapping();
+                if (outlookApplication != null)
+                {
+                    outlookApplication.ItemSend -= mySendItemEvent;
+                    outlookApplication = null;
+                }
+                ErrorHandler.LogExceptionRecord -= LogExceptionRecord;
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleException(ex);
+            }
+        }
+
+        #endregion
+
+        private static void LogExceptionRecord(string logRecord, bool isUnhandled)
+        {
+            Logger.Instance.Log(logRecord);
+        }
+    }
+}
