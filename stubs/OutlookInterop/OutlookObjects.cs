@@ -202,6 +202,8 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		string Email1Address { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
+		string Email1AddressType { [return: MarshalAs(UnmanagedType.BStr)] get; }
+
 		string FullName { [return: MarshalAs(UnmanagedType.BStr)] get; }
 	}
 }

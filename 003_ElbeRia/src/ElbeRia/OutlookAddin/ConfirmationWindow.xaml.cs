@@ -51,7 +51,9 @@ namespace ElbeRia.OutlookAddin
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             ModalResult = null;
+            // A null DialogResult doesn't close the window, so it is closed here.
             DialogResult = null;
+            Close();
         }
     }
 }
