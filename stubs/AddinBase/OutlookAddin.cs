@@ -4,10 +4,12 @@
 // as a Compile item into 003 (ElbeRia.OutlookAddin.csproj).
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Outlook;
 
 namespace Actonica.Outlook.Shared
 {
+	[ComVisible(false)]
 	public class OutlookAddin
 	{
 		private static readonly OutlookAddin instance = new OutlookAddin();
@@ -81,6 +83,7 @@ namespace Actonica.Outlook.Shared
 	/// <summary>
 	/// The wrappers by their Inspector; an Inspector that has none gives null.
 	/// </summary>
+	[ComVisible(false)]
 	public class WrappedObjectCollection
 	{
 		private readonly Dictionary<Inspector, object> wrappers = new Dictionary<Inspector, object>();
