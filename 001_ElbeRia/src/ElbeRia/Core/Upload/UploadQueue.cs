@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using ElbeRia.Helpers;
+using ElbeRia.Helpers.Collections;
 
 namespace ElbeRia.Core.Upload
 {
@@ -17,10 +18,10 @@ namespace ElbeRia.Core.Upload
 
         public UploadQueue()
         {
-            Items = new ObservableCollection<UploadItem>();
+            Items = new ObservableCollectionEx<UploadItem>();
         }
 
-        public ObservableCollection<UploadItem> Items { get; private set; }
+        public ObservableCollectionEx<UploadItem> Items { get; private set; }
 
         public void AddItem(UploadItem item)
         {
