@@ -86,6 +86,13 @@ namespace ElbeRia.Tests
 			Singletons.Instance<UploadQueue>().Stop();
 			Server.Stop();
 			Sink.Stop();
+			try
+			{
+				Directory.Delete(Folder, true);
+			}
+			catch (IOException)
+			{
+			}
 		}
 	}
 
