@@ -92,6 +92,10 @@ namespace ElbeRia.Core.Upload
                 }
                 catch (ThreadAbortException)
                 {
+                    // UploadProcessor zips only Queued items: one stopped while zipping is zipped
+                    // again on resume (a finished zip is reused).
+                    if (item.Status == ItemUploadStatus.Zipping)
+                        item.Status = ItemUploadStatus.Queued;
                     throw;
                 }
                 catch (Exception)
