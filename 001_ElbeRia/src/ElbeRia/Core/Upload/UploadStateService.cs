@@ -57,6 +57,7 @@ namespace ElbeRia.Core.Upload
                 using (var client = new WebClientWithTimeout(Settings.Default.HandlerWebTimout))
                 {
                     var buffer = new byte[ChunkSize];
+                    var serverFileName = item.GenerateZipFileName();
                     long position = 0;
                     do
                     {
@@ -67,7 +68,7 @@ namespace ElbeRia.Core.Upload
                         var piece = new byte[read];
                         Array.Copy(buffer, piece, read);
 
-                        var url = HandlerHelper.GetUploadHandlerUrl(item.GenerateZipFileName(), item.UploadInfo.UploadId, position, zip.Length);
+                        var url = HandlerHelper.GetUploadHandlerUrl(serverFileName, item.UploadInfo.UploadId, position, zip.Length);
                         client.UploadData(url, "POST", piece);
                         position += read;
                     }
