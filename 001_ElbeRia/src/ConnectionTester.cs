@@ -187,8 +187,11 @@ public sealed class ConnectionTester
                 requestStream.Close();
             }
 
-            StreamReader streamReader = new StreamReader(req.GetResponse().GetResponseStream());
-            streamReader.ReadToEnd();
+            using (WebResponse response = req.GetResponse())
+            using (StreamReader streamReader = new StreamReader(response.GetResponseStream()))
+            {
+                streamReader.ReadToEnd();
+            }
 
             return true;
         }
