@@ -160,8 +160,12 @@ namespace ElbeRia.Helpers
                     {
                         lostConThread.Abort();
                     }
-                    else if (RestoredConnection != null && this.ShownLostConnection)
-                        RestoredConnection();
+                    else if (this.ShownLostConnection)
+                    {
+                        ShownLostConnection = false;
+                        if (RestoredConnection != null)
+                            RestoredConnection();
+                    }
                 }
             }
             catch (Exception ex)
