@@ -66,13 +66,14 @@ namespace ElbeRia.Windows
 
         void PauseResume_Click(object sender, RoutedEventArgs e)
         {
-            switch ((Tag as UploadItem).Status)
+            var item = (sender as Button).Tag as UploadItem;
+            switch (item.Status)
             {
                 case ItemUploadStatus.Uploading:
-                    (Tag as UploadItem).StopUpload();
+                    item.StopUpload();
                     break;
                 case ItemUploadStatus.Paused:
-                    (Tag as UploadItem).StartUpload();
+                    item.StartUpload();
                     break;
             }
         }
