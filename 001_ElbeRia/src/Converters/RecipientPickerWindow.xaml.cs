@@ -146,6 +146,7 @@ namespace Converters
             };
 
             _o_Window.ShowDialog();
+            Singletons.Instance<FBContactsProvider>().FilterContacts();
         }
     }
 }
