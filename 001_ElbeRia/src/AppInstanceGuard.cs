@@ -22,4 +22,30 @@ internal sealed class AppInstanceGuard
     {
         return isUnique;
     }
+
+    /// <summary>
+    /// A later start calls this to tell the first instance it was started again.
+    /// </summary>
+    public void SignalFirstInstance()
+    {
+        wh.Set();
+    }
+
+    /// <summary>
+    /// The first instance calls this once; onSignal then runs on a background thread each time a
+    /// later start signals.
+    /// </summary>
+    public void WaitForSignals(Action onSignal)
+    {
+        var thread = new Thread(() =>
+        {
+            while (wh.WaitOne())
+            {
+                wh.Reset();
+                onSignal();
+            }
+        });
+        thread.IsBackground = true;
+        thread.Start();
+    }
 }

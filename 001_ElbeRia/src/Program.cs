@@ -26,7 +26,10 @@ namespace ElbeRia
         static void Main()
         {
             if (!AppInstanceGuard.Instance().IsFirstInstance())
+            {
+                AppInstanceGuard.Instance().SignalFirstInstance();
                 return;
+            }
 
             Logger.InitLog();
             UIContext.Instance.Init();
@@ -36,6 +39,8 @@ namespace ElbeRia
             notificationsWindow.Show();
 
             UIContext.Instance.ExecuteOnUiThread(new Action(() => UnclosableWindow.Instance<UploadWindow>().ShowWindow()));
+            // A second start signals this instance to show the upload window again.
+            AppInstanceGuard.Instance().WaitForSignals(() => UIContext.Instance.ExecuteOnUiThread(new Action(() => UnclosableWindow.Instance<UploadWindow>().ShowWindow())));
 
             Singletons.Instance<UploadQueue>();
             Pinger.Instance.Start();
