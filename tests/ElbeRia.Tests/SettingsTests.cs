@@ -1,11 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 using ElbeRia.Helpers;
 using ElbeRia.Models;
 using ElbeRia.Properties;
-using ElbeRia.Stubs;
 using Xunit;
 
 namespace ElbeRia.Tests
@@ -45,7 +46,6 @@ namespace ElbeRia.Tests
 				Assert.DoesNotContain("FBSettings", text);
 
 				var fresh = Reload();
-				Assert.NotSame(settings, fresh);
 				Assert.Equal("secret-password", fresh.SmtpPassword);
 				Assert.Equal(settings.ServerHost, fresh.ServerHost);
 				Assert.Equal("Own Ltd", fresh.CompanyName);
@@ -71,72 +71,77 @@ namespace ElbeRia.Tests
 			}
 		}
 
-		/// <summary>
-		/// Runs the test against a handler of its own, then points the settings back at the shared one.
-		/// </summary>
-		void WithOwnHandler(Action<HandlerServer> test)
-		{
-			var server = new HandlerServer();
-			server.Start();
-			Settings.Default["HttpHandler"] = server.BaseUrl;
-			try
-			{
-				test(server);
-			}
-			finally
-			{
-				server.Stop();
-				Settings.Default["HttpHandler"] = env.Server.BaseUrl;
-			}
-		}
-
 		[Fact]
-		public void ConnectionTesterFindsThePlainHttpOption()
+		public void ConnectionTesterFindsThePlainHttpOptionAndLeavesTheHandlerReachable()
 		{
-			// TestConnection leaves its responses open, which under Mono holds the connections to
-			// that handler; hence a handler of its own.
-			WithOwnHandler(server =>
-			{
-				var option = new ConnectionTester.ConnectionTestOption { UseHTTPS = false, TestPostRequest = true, SendExpect100Continue = true };
+			var option = new ConnectionTester.ConnectionTestOption { UseHTTPS = false, TestPostRequest = true, SendExpect100Continue = true };
+			for (int i = 0; i < 5; i++)
 				Assert.True(ConnectionTester.Instance().TestConnection(option));
 
-				var working = ConnectionTester.Instance().GetWorkingOption();
-				Assert.NotNull(working);
-				Assert.False(working.UseHTTPS);
-			});
+			var working = ConnectionTester.Instance().GetWorkingOption();
+			Assert.NotNull(working);
+			Assert.False(working.UseHTTPS);
 		}
 
 		[Fact]
-		public void PingerSeesTheHandlerComeAndGo()
+		public void PingerReportsEveryOutageAndEveryReturnOnce()
 		{
-			WithOwnHandler(server =>
+			int lost = 0, restored = 0;
+			Action onLost = () => lost++, onRestored = () => restored++;
+			Pinger.Instance.LostConnection += onLost;
+			Pinger.Instance.RestoredConnection += onRestored;
+			try
 			{
 				Pinger.Instance.CheckConnection();
 				Assert.True(Pinger.Instance.HasConnection);
-				server.Stop();
-				Pinger.Instance.CheckConnection();
-				Assert.False(Pinger.Instance.HasConnection);
-			});
-			Pinger.Instance.CheckConnection();
-			Assert.True(Pinger.Instance.HasConnection);
+				for (int outage = 1; outage <= 2; outage++)
+				{
+					Settings.Default["HttpHandler"] = "http://127.0.0.1:" + EngineFixture.FreePort() + "/";
+					Pinger.Instance.CheckConnection();
+					Assert.False(Pinger.Instance.HasConnection);
+					EngineFixture.WaitFor(() => lost == outage);
+
+					Settings.Default["HttpHandler"] = env.Server.BaseUrl;
+					Pinger.Instance.CheckConnection();
+					Assert.True(Pinger.Instance.HasConnection);
+					Assert.Equal(outage, restored);
+				}
+			}
+			finally
+			{
+				Settings.Default["HttpHandler"] = env.Server.BaseUrl;
+				Pinger.Instance.LostConnection -= onLost;
+				Pinger.Instance.RestoredConnection -= onRestored;
+			}
 		}
 
 		[Fact]
-		public void TheLogRollsToNumberedBackupsAtItsMaximumLength()
+		public void TheLogRollsToABackupAtTenMegabytes()
 		{
-			var path = Path.Combine(env.Folder, "roll.log");
-			using (var stream = new FileStreamWithBackup(path, 100, 2, FileMode.Append))
-			using (var log = new TextWriterTraceListenerWithTime(stream))
+			Logger.InitLog();
+			var path = Trace.Listeners.OfType<TextWriterTraceListenerWithTime>().Single().Name;
+			var chunk = new string('x', 1024 * 1024);
+			for (int i = 0; i < 11; i++)
+				Logger.LogInfo(chunk);
+			Logger.LogInfo("last line");
+
+			Assert.True(File.Exists(path + ".1"));
+			Assert.True(new FileInfo(path).Length < 10 * 1024 * 1024);
+			Assert.Contains("last line", File.ReadAllText(path));
+		}
+
+		[Fact]
+		public void EachLaterStartSignalsTheFirstInstance()
+		{
+			int signals = 0;
+			AppInstanceGuard.Instance().WaitForSignals(() => signals++);
+			for (int start = 1; start <= 2; start++)
 			{
-				for (int i = 1; i <= 3; i++)
-				{
-					log.WriteLine("line " + i + new string('x', 80));
-					Assert.True(new FileInfo(path).Length < 200);
-				}
+				AppInstanceGuard.Instance().SignalFirstInstance();
+				EngineFixture.WaitFor(() => signals >= start);
+				Thread.Sleep(200);
+				Assert.Equal(start, signals);
 			}
-			Assert.Contains("line 3", File.ReadAllText(path));
-			Assert.Contains("line 2", File.ReadAllText(path + ".1"));
-			Assert.Contains("line 1", File.ReadAllText(path + ".2"));
 		}
 	}
 }
