@@ -293,7 +293,7 @@ namespace ElbeRia.OutlookAddin
                     int endIndex = index + 5;
                     if (index != -1)
                     {
-                        index += 6;
+                        index = safeBodyComparable.IndexOf(MailConstants.Greater, index) + 1;
                     }
                     else
                     {
@@ -700,16 +700,15 @@ namespace ElbeRia.OutlookAddin
                                 string safeBody = mail.HTMLBody;
                                 if (mail.BodyFormat != OlBodyFormat.olFormatPlain)
                                 {
-                                    // The block goes right after "<body" plus one character, that
-                                    // is after "<body>" when the tag has no attributes. A "<body"
-                                    // at 20 puts it at 26. Without a body tag it goes after the
+                                    // The block goes right after the '>' that closes the body
+                                    // tag, attributes or not. Without a body tag it goes after the
                                     // '>' of the "<html" tag, and with neither tag at the very
                                     // start.
                                     int index = safeBody.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
                                     int endIndex = index + 5;
                                     if (index != -1)
                                     {
-                                        index += 6;
+                                        index = safeBody.IndexOf(MailConstants.Greater, index, StringComparison.InvariantCultureIgnoreCase) + 1;
                                     }
                                     else
                                     {
