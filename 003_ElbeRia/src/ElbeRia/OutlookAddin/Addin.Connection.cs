@@ -1,6 +1,9 @@
 using System;
+using System.Runtime.InteropServices;
 using ElbeRia.OutlookAddin.Helpers;
+using ElbeRia.OutlookAddin.Properties;
 using Extensibility;
+using Microsoft.Win32;
 using OutlookApplication = Microsoft.Office.Interop.Outlook.Application;
 using SharedOutlookAddin = Actonica.Outlook.Shared.OutlookAddin;
 
@@ -45,6 +48,32 @@ namespace ElbeRia.OutlookAddin
             {
                 ErrorHandler.HandleException(ex);
             }
+        }
+
+        #endregion
+
+        #region COM registration
+
+        const string OutlookAddinsKey = @"Software\Microsoft\Office\Outlook\Addins\";
+
+        /// <summary>
+        /// Runs when the add-in is registered for COM (Registrator, regasm): lists it where Outlook
+        /// looks for its add-ins, to be loaded at every start.
+        /// </summary>
+        [ComRegisterFunction]
+        public static void RegisterForOutlook(Type type)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(OutlookAddinsKey + Marshal.GenerateProgIdForType(type)))
+            {
+                key.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                key.SetValue("FriendlyName", Settings.Default.ProductName);
+            }
+        }
+
+        [ComUnregisterFunction]
+        public static void UnregisterForOutlook(Type type)
+        {
+            Registry.CurrentUser.DeleteSubKey(OutlookAddinsKey + Marshal.GenerateProgIdForType(type), false);
         }
 
         #endregion
