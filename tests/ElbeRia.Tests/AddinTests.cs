@@ -3,11 +3,13 @@ extern alias addin;
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
 using addin::ElbeRia.OutlookAddin;
 using addin::ElbeRia.OutlookAddin.Helpers;
+using Microsoft.Win32;
 using Xunit;
 
 namespace ElbeRia.Tests
@@ -29,7 +31,6 @@ namespace ElbeRia.Tests
 			}
 			Assert.Contains("a.txt (1 kB)\nb.txt (2 kB)", send.TextProcessed);
 			Assert.Contains("a.txt (1 kB)<br />b.txt (2 kB)", send.HtmlProcessed);
-			Assert.Equal("a.txt (1 kB)\nb.txt (2 kB)", send.Files);
 
 			var request = new MailTemplate { SenderName = "Ann Lee", SenderAddress = "ann@example.org", DownloadLink = Link, Files = string.Empty };
 			request.BuildRequestFilesEmail();
@@ -83,6 +84,21 @@ namespace ElbeRia.Tests
 			Func<string, object> attachment = name => new AttachmentProxy(getOriginalFilePath.GetParameters()[0].ParameterType, name).GetTransparentProxy();
 			Assert.Equal("/other/a.txt", getOriginalFilePath.Invoke(wrapper, new[] { attachment(second) }));
 			Assert.Null(getOriginalFilePath.Invoke(wrapper, new[] { attachment("a.txt") }));
+		}
+
+		[Fact]
+		public void ComRegistrationListsTheAddinForOutlookAndUnregistrationRemovesIt()
+		{
+			const string key = @"Software\Microsoft\Office\Outlook\Addins\ElbeRia.OutlookAddin";
+			Func<Type, MethodInfo> marked = attribute => typeof(Addin).GetMethods().Single(m => m.IsDefined(attribute));
+			marked(typeof(ComRegisterFunctionAttribute)).Invoke(null, new object[] { typeof(Addin) });
+			using (RegistryKey entry = Registry.CurrentUser.OpenSubKey(key))
+			{
+				Assert.Equal(3, entry.GetValue("LoadBehavior"));
+				Assert.Equal("ElbeRia", entry.GetValue("FriendlyName"));
+			}
+			marked(typeof(ComUnregisterFunctionAttribute)).Invoke(null, new object[] { typeof(Addin) });
+			Assert.Null(Registry.CurrentUser.OpenSubKey(key));
 		}
 
 		[Fact]

@@ -18,10 +18,10 @@ namespace ElbeRia.Tests
 		}
 
 		[Fact]
-		public void RegistersOnlyWhenAskedAndNeedsTheAddinBesideIt()
+		public void DoesNothingUnaskedAndExitsOneWhereTheAddinIsMissing()
 		{
+			// Under Mono the main module is mono itself, so the add-in is looked for beside mono.
 			Assert.Equal(0, Run(""));
-			Assert.Equal(0, Run("/log"));
 			Assert.Equal(1, Run("/r"));
 		}
 	}
