@@ -31,23 +31,18 @@ namespace ElbeRia.Stubs
     ///     api/files (GET, POST)                       -> JSON list of stored files
     /// Every response closes the connection; "Expect: 100-continue" is answered before the body.
     /// </summary>
-    public class HandlerServer : IDisposable
+    public class HandlerServer : LoopbackListener
     {
         readonly object sync = new object();
         readonly Dictionary<string, StoredFile> files = new Dictionary<string, StoredFile>();
         readonly List<string> shortLinks = new List<string>();
-        TcpListener listener;
-        Thread acceptThread;
-        int port;
 
         public HandlerServer(int port = 0)
+            : base(port)
         {
-            this.port = port;
         }
 
-        public int Port { get { return port; } }
-
-        public string BaseUrl { get { return "http://127.0.0.1:" + port + "/"; } }
+        public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
 
         /// <summary>A snapshot of the files reserved or uploaded so far.</summary>
         public IList<StoredFile> Files
@@ -65,28 +60,6 @@ namespace ElbeRia.Stubs
             }
         }
 
-        public void Start()
-        {
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var l = listener;
-            acceptThread = new Thread(() => AcceptLoop(l)) { IsBackground = true, Name = "HandlerServer" };
-            acceptThread.Start();
-        }
-
-        public void Stop()
-        {
-            if (listener != null)
-                listener.Stop();
-            listener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
         public static void Main(string[] args)
         {
             var server = new HandlerServer(args.Length > 0 ? int.Parse(args[0]) : 8080);
@@ -95,22 +68,7 @@ namespace ElbeRia.Stubs
             Thread.Sleep(Timeout.Infinite);
         }
 
-        void AcceptLoop(TcpListener l)
-        {
-            try
-            {
-                while (true)
-                {
-                    var client = l.AcceptTcpClient();
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-            catch (InvalidOperationException) { }
-        }
-
-        void Serve(TcpClient client)
+        protected override void Serve(TcpClient client)
         {
             using (client)
             {
@@ -137,7 +95,7 @@ namespace ElbeRia.Stubs
                     byte[] body = ReadBody(stream, headers);
                     string host;
                     if (!headers.TryGetValue("Host", out host))
-                        host = "127.0.0.1:" + port;
+                        host = "127.0.0.1:" + Port;
                     var response = Handle(requestLine[0].ToUpperInvariant(), requestLine[1], body, host);
                     response.WriteTo(stream);
                 }

@@ -23,19 +23,15 @@ namespace ElbeRia.Stubs
     /// By hand: mono stubs/SmtpSink/bin/Debug/net48/SmtpSink.exe 2525 (prints each message it gets)
     /// Commands: EHLO/HELO, MAIL, RCPT, DATA, RSET, NOOP, QUIT.
     /// </summary>
-    public class SmtpSink : IDisposable
+    public class SmtpSink : LoopbackListener
     {
         readonly object sync = new object();
         readonly List<SmtpMessage> messages = new List<SmtpMessage>();
-        TcpListener listener;
-        int port;
 
         public SmtpSink(int port = 0)
+            : base(port)
         {
-            this.port = port;
         }
-
-        public int Port { get { return port; } }
 
         /// <summary>Raised on the session's thread for each message received.</summary>
         public event Action<SmtpMessage> MessageReceived;
@@ -44,27 +40,6 @@ namespace ElbeRia.Stubs
         public IList<SmtpMessage> Messages
         {
             get { lock (sync) return messages.ToList(); }
-        }
-
-        public void Start()
-        {
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var l = listener;
-            new Thread(() => AcceptLoop(l)) { IsBackground = true, Name = "SmtpSink" }.Start();
-        }
-
-        public void Stop()
-        {
-            if (listener != null)
-                listener.Stop();
-            listener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         public static void Main(string[] args)
@@ -76,22 +51,7 @@ namespace ElbeRia.Stubs
             Thread.Sleep(Timeout.Infinite);
         }
 
-        void AcceptLoop(TcpListener l)
-        {
-            try
-            {
-                while (true)
-                {
-                    var client = l.AcceptTcpClient();
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                }
-            }
-            catch (SocketException) { }
-            catch (ObjectDisposedException) { }
-            catch (InvalidOperationException) { }
-        }
-
-        void Serve(TcpClient client)
+        protected override void Serve(TcpClient client)
         {
             using (client)
             {
