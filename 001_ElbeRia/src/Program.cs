@@ -38,9 +38,10 @@ namespace ElbeRia
             notificationsWindow.NotificationsSourceVM = NotificationService.Instance;
             notificationsWindow.Show();
 
-            UIContext.Instance.ExecuteOnUiThread(new Action(() => UnclosableWindow.Instance<UploadWindow>().ShowWindow()));
+            Action showUploadWindow = () => UIContext.Instance.ExecuteOnUiThread(new Action(() => UnclosableWindow.Instance<UploadWindow>().ShowWindow()));
+            showUploadWindow();
             // A second start signals this instance to show the upload window again.
-            AppInstanceGuard.Instance().WaitForSignals(() => UIContext.Instance.ExecuteOnUiThread(new Action(() => UnclosableWindow.Instance<UploadWindow>().ShowWindow())));
+            AppInstanceGuard.Instance().WaitForSignals(showUploadWindow);
 
             Singletons.Instance<UploadQueue>();
             Pinger.Instance.Start();
