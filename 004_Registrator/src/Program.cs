@@ -118,11 +118,12 @@ namespace Registrator
 			process.StartInfo.RedirectStandardOutput = true;
 			process.StartInfo.UseShellExecute = false;
 			process.Start();
-			process.WaitForExit();
 			// The captured text is turned back into bytes with the default ANSI code page and
-			// those bytes are decoded as code page 866, so the log is read as 866 text.
+			// those bytes are decoded as code page 866, so the log is read as 866 text. It is read
+			// before waiting, so the tool never blocks on a full output pipe.
 			output = Encoding.GetEncoding(866).GetString(Encoding.Default.
 				GetBytes(process.StandardOutput.ReadToEnd()));
+			process.WaitForExit();
 			return (process.ExitCode == 0);
 		}
 
@@ -134,9 +135,9 @@ namespace Registrator
 			process.StartInfo.RedirectStandardOutput = true;
 			process.StartInfo.UseShellExecute = false;
 			process.Start();
-			process.WaitForExit();
 			output = Encoding.GetEncoding(866).GetString(Encoding.Default.
 				GetBytes(process.StandardOutput.ReadToEnd()));
+			process.WaitForExit();
 			return (process.ExitCode == 0);
 		}
 	}
