@@ -130,13 +130,14 @@ namespace ElbeRia.Controls
     }
 
     /// <summary>
-    /// Close the window
+    /// Close the window; Instance then creates a new one of its type
     /// </summary>
     public void CloseWindow()
     {
       // Set before Close so the Closing handler lets this close go through.
       this.forceClose = true;
       this.Close();
+      windowsList.Remove(this);
     }
   }
 }
