@@ -188,12 +188,12 @@ namespace ElbeRia.Tests
 		public void RequestFilesGivesAShortLinkToTheRequestPage()
 		{
 			var integration = new OutlookIntegration();
-			var link = integration.RequestFiles("Send me the report", "sender@example.com", new List<string> { "eve@example.com" });
+			var link = integration.RequestFiles("Send me the report", "sender@example.com", new List<string> { "eve+reports@example.com" });
 
 			var page = new WebClient().DownloadString(link);
 			Assert.StartsWith(env.Server.BaseUrl + "u/", link);
 			Assert.Contains("<span id=\"requestby\">sender@example.com</span>", page);
-			Assert.Contains("<span id=\"requestto\">eve@example.com</span>", page);
+			Assert.Contains("<span id=\"requestto\">eve+reports@example.com</span>", page);
 			Assert.Contains("Send me the report", page);
 			Assert.Null(integration.RequestFiles("Nobody", "sender@example.com", new List<string>()));
 		}

@@ -61,7 +61,7 @@ namespace ElbeRia.Helpers
             string requestFilesUrl =
                 String.Format(
                     string.Concat(settings.HttpHandler, "request/?requestby={0}&requestto={1}&subject={2}&id={3:N}&redirecturl={4}&notify={5}"),
-                    from, to,
+                    Uri.EscapeDataString(from), Uri.EscapeDataString(to),
                     Uri.EscapeDataString(message.Subject), Guid.NewGuid(),
                     Uri.EscapeDataString(Singletons.Instance<FBSettings>().CompanyUrl),
                     settings.NotifyAboutDownloads);
