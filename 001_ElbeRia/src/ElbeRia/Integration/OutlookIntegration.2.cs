@@ -22,8 +22,8 @@ namespace ElbeRia.Integration
 			try
 			{
 				Singletons.Instance<FBSettings>().StartedWithOutlook = true;
-				// The subject argument is stored as the only Outlook account.
-				Singletons.Instance<FBSettings>().OutlookAccounts = new List<string>() { subject };
+				// The sender argument is stored as the only Outlook account.
+				Singletons.Instance<FBSettings>().OutlookAccounts = new List<string>() { sender };
 				
 				sender = EnsureSender(sender);
 

@@ -32,7 +32,7 @@ namespace ElbeRia.Integration
 				// Marking this as an Outlook start makes SettingsValidAndDefined return true even
 				// without a stored SMTP password.
 				DataStore.Get<FBSettings>().StartedWithOutlook = true;
-				DataStore.Get<FBSettings>().OutlookAccounts = new List<string>() { subject };
+				DataStore.Get<FBSettings>().OutlookAccounts = new List<string>() { sender };
 				sender = GetSenderFromIdentity(sender);
 
 				if (!FBSettings.SettingsValidAndDefined)
