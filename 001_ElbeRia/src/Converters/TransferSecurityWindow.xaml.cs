@@ -79,14 +79,13 @@ namespace Converters
 
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
-            var _o_Settings = Singletons.Instance<FBSettings>();
-
+            // The test takes the values shown in the window, saved or not.
             var _o_Option = new ConnectionTester.ConnectionTestOption()
             {
-                UseHTTPS = _o_Settings.FileTransferHttps,
-                HttpsSecurity = _o_Settings.HttpsSecurityProtocol,
+                UseHTTPS = this.UseHTTPS,
+                HttpsSecurity = this.HttpsSecurity,
                 TestPostRequest = true,
-                SendExpect100Continue = _o_Settings.SendExpect100Continue
+                SendExpect100Continue = this.SendExpect100Continue
             };
 
             new System.Threading.Thread(() => CheckTransferSecurity(_o_Option)).Start();

@@ -88,14 +88,13 @@ namespace ElbeRia.Windows
 
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
-            var settings = Singletons.Instance<FBSettings>();
-
+            // The test takes the values shown in the window, saved or not.
             var testCase = new ConnectionTester.ConnectionTestOption()
             {
-                UseHTTPS = settings.FileTransferHttps,
-                HttpsSecurity =  settings.HttpsSecurityProtocol,
+                UseHTTPS = this.UseHTTPS,
+                HttpsSecurity = this.HttpsSecurity,
                 TestPostRequest = true,
-                SendExpect100Continue = settings.SendExpect100Continue
+                SendExpect100Continue = this.SendExpect100Continue
             };
 
             new Thread(new ThreadStart(() =>
