@@ -240,14 +240,14 @@ public sealed class ConnectionTester
 
             new ConnectionTestOption()
             {
-                HttpsSecurity = SecurityProtocolType.Ssl3,
+                HttpsSecurity = SecurityProtocolType.Tls12,
                 SendExpect100Continue = true,
                 TestPostRequest = true,
                 UseHTTPS = true
             },
             new ConnectionTestOption()
             {
-                HttpsSecurity = SecurityProtocolType.Ssl3,
+                HttpsSecurity = SecurityProtocolType.Tls12,
                 SendExpect100Continue = false,
                 TestPostRequest = true,
                 UseHTTPS = true

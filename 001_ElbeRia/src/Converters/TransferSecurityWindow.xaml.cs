@@ -105,7 +105,7 @@ namespace Converters
                 return new Dictionary<SecurityProtocolType, string>()
                     {
                         { SecurityProtocolType.Tls, "TLS" },
-                        { SecurityProtocolType.Ssl3, "SSL" }
+                        { SecurityProtocolType.Tls12, "TLS 1.2" }
                     };
             }
         }
@@ -143,7 +143,7 @@ namespace Converters
             var _s_Text = _b_Result
                 ? "ElbeRia can transfer files with these security settings!\n"
                     + "HTTPS: " + (_o_Option.UseHTTPS ? "yes" : "no")
-                    + "\nSecurity protocol: " + (_o_Option.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "SSL")
+                    + "\nSecurity protocol: " + (_o_Option.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "TLS 1.2")
                     + "\nSend Expect 100-Continue: " + (_o_Option.SendExpect100Continue ? "yes" : "no")
                     + "\n\nDo you want to apply these settings as current settings?"
                 : "ElbeRia cannot transfer files with these security settings!\nDo you want to apply these settings as current settings?";

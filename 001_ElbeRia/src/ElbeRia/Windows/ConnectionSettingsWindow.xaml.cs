@@ -120,7 +120,7 @@ namespace ElbeRia.Windows
 
                 var msg = success ? "Found following successfull settings combination:" +
                     "\nProtocol: " + (testCase.UseHTTPS ? "HTTPS" : "HTTP") +
-                    "\nHTTPS Security: " + (testCase.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "SSL v3") +
+                    "\nHTTPS Security: " + (testCase.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "TLS 1.2") +
                     "\nSend 'Excpect: 100-continue' header: " + (testCase.SendExpect100Continue ? "yes" : "no") +
                     "\n\nWould you like to apply these settings?" : "Failed to find any usable settings combination";
 
@@ -145,7 +145,7 @@ namespace ElbeRia.Windows
             {
                 var result = new Dictionary<SecurityProtocolType, string>();
                 result.Add(SecurityProtocolType.Tls, "TLS Security Protocol");
-                result.Add(SecurityProtocolType.Ssl3, "SSL v3 Security Protocol");
+                result.Add(SecurityProtocolType.Tls12, "TLS 1.2 Security Protocol");
                 return result;
             }
         }
