@@ -100,6 +100,7 @@ namespace Converters
             // The selection is copied to a list first, because removing files changes
             // SelectedItems while it is being enumerated.
             fileList.SelectedItems.Cast<ElbeRia.Data.UploadFile>().ToList().ForEach(file => GetItem().RemoveFileItem(file));
+            UpdateShareButton();
         }
 
         private void PathBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
