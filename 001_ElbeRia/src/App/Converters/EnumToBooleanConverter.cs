@@ -23,6 +23,8 @@ namespace App.Converters
 		{
 			var stringValue = parameter as string;
 			if (stringValue == null) return DependencyProperty.UnsetValue;
+			// Only the button that becomes checked sets the value; unchecking leaves it.
+			if (!(value is bool && (bool)value)) return Binding.DoNothing;
 			var enumValue = Enum.Parse(targetType, stringValue);
 			return enumValue;
 		}
