@@ -72,7 +72,7 @@ internal sealed class RelayCommand<T> : ICommand
     /// <param name="parameter">param to send to execute</param>
     public void Execute(object parameter)
     {
-        if (parameter != null && typeof(T) != parameter.GetType())
+        if (parameter != null && !(parameter is T))
         {
             throw new InvalidCastException(String.Format("Cant cast {0} to {1}", parameter.GetType(), typeof(T)));
         }
