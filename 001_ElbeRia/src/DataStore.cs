@@ -195,7 +195,10 @@ public sealed class DataStore
     {
         lock (LockFor(typeof(T)))
         {
-            var singletonInstance = loadedInstances.Find(a => (a != null) && a.GetType() == typeof(T));
+            // The list is shared by all types, so it has a lock of its own beside the per-type one.
+            object singletonInstance;
+            lock (loadedInstances)
+                singletonInstance = loadedInstances.Find(a => (a != null) && a.GetType() == typeof(T));
             if (singletonInstance != null)
             {
                 return (T)singletonInstance;
@@ -250,7 +253,8 @@ public sealed class DataStore
                 return new T();
             }
 
-            loadedInstances.Add(settings);
+            lock (loadedInstances)
+                loadedInstances.Add(settings);
 
             if (settings is IUploadTracker)
             {
@@ -271,14 +275,17 @@ public sealed class DataStore
             try
             {
                 System.Threading.Monitor.Enter(syncObject, ref lockTaken);
-                var oldSettings = loadedInstances.Find(a => a != null && a.GetType() == typeof(T));
-
-                if (oldSettings != null)
+                lock (loadedInstances)
                 {
-                    loadedInstances.Remove(oldSettings);
-                }
+                    var oldSettings = loadedInstances.Find(a => a != null && a.GetType() == typeof(T));
 
-                loadedInstances.Add(instance);
+                    if (oldSettings != null)
+                    {
+                        loadedInstances.Remove(oldSettings);
+                    }
+
+                    loadedInstances.Add(instance);
+                }
             }
             finally
             {
