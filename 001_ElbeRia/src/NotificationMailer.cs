@@ -17,46 +17,46 @@ public sealed class NotificationMailer
         try
         {
             // SMTP settings are read from DataStore on each call, so changes apply to the next
-            // mail.
-            var client = new SmtpClient(DataStore.Get<FBSettings>().Host, DataStore.Get<FBSettings>().Port);
-
-            client.EnableSsl = DataStore.Get<FBSettings>().SmtpUseSSL;
-
-            client.Credentials = new NetworkCredential(
-                DataStore.Get<FBSettings>().SmtpUser,
-                DataStore.Get<FBSettings>().SmtpPassword);
-
-            var message = new MailMessage();
-
-            // The body is sent only as an HTML alternate view, with no plain-text part.
-            var view = AlternateView.CreateAlternateViewFromString(body, null, "text/html");
-
-            // A logo is embedded only if the body references its content id and a local logo path
-            // is set. Both ids link the same file.
-            if (body.IndexOf(Constants.MAIL_LOGO_CID) != -1 && !string.IsNullOrWhiteSpace(DataStore.Get<FBSettings>().CompanyLogoLocal))
+            // mail. The client and the message, with the logo streams, are released after the send.
+            using (var client = new SmtpClient(DataStore.Get<FBSettings>().Host, DataStore.Get<FBSettings>().Port))
+            using (var message = new MailMessage())
             {
-                var logo = new LinkedResource(DataStore.Get<FBSettings>().CompanyLogoLocal, "imag/png");
+                client.EnableSsl = DataStore.Get<FBSettings>().SmtpUseSSL;
 
-                logo.ContentId = Constants.MAIL_LOGO_CID;
+                client.Credentials = new NetworkCredential(
+                    DataStore.Get<FBSettings>().SmtpUser,
+                    DataStore.Get<FBSettings>().SmtpPassword);
 
-                view.LinkedResources.Add(logo);
+                // The body is sent only as an HTML alternate view, with no plain-text part.
+                var view = AlternateView.CreateAlternateViewFromString(body, null, "text/html");
+
+                // A logo is embedded only if the body references its content id and a local logo path
+                // is set. Both ids link the same file.
+                if (body.IndexOf(Constants.MAIL_LOGO_CID) != -1 && !string.IsNullOrWhiteSpace(DataStore.Get<FBSettings>().CompanyLogoLocal))
+                {
+                    var logo = new LinkedResource(DataStore.Get<FBSettings>().CompanyLogoLocal, "image/png");
+
+                    logo.ContentId = Constants.MAIL_LOGO_CID;
+
+                    view.LinkedResources.Add(logo);
+                }
+
+                if (body.IndexOf(Constants.MAIL_LOGO_MW_CID) != -1 && !string.IsNullOrWhiteSpace(DataStore.Get<FBSettings>().CompanyLogoLocal))
+                {
+                    var logo_mw = new LinkedResource(DataStore.Get<FBSettings>().CompanyLogoLocal, "image/png");
+
+                    logo_mw.ContentId = Constants.MAIL_LOGO_MW_CID;
+
+                    view.LinkedResources.Add(logo_mw);
+                }
+
+                message.AlternateViews.Add(view);
+
+                message.To.Add(new MailAddress(email));
+                message.From = new MailAddress(DataStore.Get<FBSettings>().SmtpSendFrom);
+                message.Subject = subject;
+                client.Send(message);
             }
-
-            if (body.IndexOf(Constants.MAIL_LOGO_MW_CID) != -1 && !string.IsNullOrWhiteSpace(DataStore.Get<FBSettings>().CompanyLogoLocal))
-            {
-                var logo_mw = new LinkedResource(DataStore.Get<FBSettings>().CompanyLogoLocal, "imag/png");
-
-                logo_mw.ContentId = Constants.MAIL_LOGO_MW_CID;
-
-                view.LinkedResources.Add(logo_mw);
-            }
-
-            message.AlternateViews.Add(view);
-
-            message.To.Add(new MailAddress(email));
-            message.From = new MailAddress(DataStore.Get<FBSettings>().SmtpSendFrom);
-            message.Subject = subject;
-            client.Send(message);
 
             // Failures return false instead of throwing. The exception goes to ErrorHandler.
             return true;
