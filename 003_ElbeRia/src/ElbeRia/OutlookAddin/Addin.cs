@@ -648,8 +648,8 @@ namespace ElbeRia.OutlookAddin
                                         senderEmailAddress,
                                         string.Join(Strings.Semicolon, recipientEmailAddressList.ToArray()),
                                         attachInfoList.ConvertAll(ai => ai.IsBigFile ? ai.FullName : Path.Combine(tempFolder, ai.FileName)));
-                                    // On a null link, Yes cancels the send and any other answer
-                                    // carries on with the mail.
+                                    // On a null link, Yes cancels the send and No sends the mail
+                                    // with its files attached.
                                     if (result == null)
                                     {
                                         if (MessageBox.Show(
@@ -685,76 +685,81 @@ namespace ElbeRia.OutlookAddin
                                     CloseCommunicationProxy();
                                 }
 
-                                var template = new MailTemplate
-                                                   {
-                                        SenderName = senderName,
-                                        SenderAddress = senderEmailAddress,
-                                        DownloadLink = result,
-                                        Files = Strings.HTMLTableStart + string.Join(Strings.HTMLTableSep, attachInfoList.ConvertAll<string>(a => a.FileName + Strings.LBracket + Formatter.FormatDataSize(a.FileSize, null) + Strings.RBracket).ToArray()) + Strings.HTMLTableEnd
-                                    };
-
-                                template.BuildSendFilesEmail();
-                                // The HTML body is read before attachments are removed and written
-                                // back after, so the link block and the removal take effect
-                                // together. For plain text the link is appended to Body instead.
-                                string safeBody = mail.HTMLBody;
-                                if (mail.BodyFormat != OlBodyFormat.olFormatPlain)
+                                // A null link means the upload failed and the user chose to send
+                                // anyway: the mail is left as it is and goes on below.
+                                if (result != null)
                                 {
-                                    // The block goes right after the '>' that closes the body
-                                    // tag, attributes or not. Without a body tag it goes after the
-                                    // '>' of the "<html" tag, and with neither tag at the very
-                                    // start.
-                                    int index = safeBody.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
-                                    int endIndex = index + 5;
-                                    if (index != -1)
+                                    var template = new MailTemplate
+                                                       {
+                                            SenderName = senderName,
+                                            SenderAddress = senderEmailAddress,
+                                            DownloadLink = result,
+                                            Files = Strings.HTMLTableStart + string.Join(Strings.HTMLTableSep, attachInfoList.ConvertAll<string>(a => a.FileName + Strings.LBracket + Formatter.FormatDataSize(a.FileSize, null) + Strings.RBracket).ToArray()) + Strings.HTMLTableEnd
+                                        };
+
+                                    template.BuildSendFilesEmail();
+                                    // The HTML body is read before attachments are removed and written
+                                    // back after, so the link block and the removal take effect
+                                    // together. For plain text the link is appended to Body instead.
+                                    string safeBody = mail.HTMLBody;
+                                    if (mail.BodyFormat != OlBodyFormat.olFormatPlain)
                                     {
-                                        index = safeBody.IndexOf(MailConstants.Greater, index, StringComparison.InvariantCultureIgnoreCase) + 1;
+                                        // The block goes right after the '>' that closes the body
+                                        // tag, attributes or not. Without a body tag it goes after the
+                                        // '>' of the "<html" tag, and with neither tag at the very
+                                        // start.
+                                        int index = safeBody.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
+                                        int endIndex = index + 5;
+                                        if (index != -1)
+                                        {
+                                            index = safeBody.IndexOf(MailConstants.Greater, index, StringComparison.InvariantCultureIgnoreCase) + 1;
+                                        }
+                                        else
+                                        {
+                                            index = safeBody.IndexOf("<html", StringComparison.InvariantCultureIgnoreCase);
+                                            if (index != -1)
+                                            {
+                                                index = safeBody.IndexOf(MailConstants.Greater, index, StringComparison.InvariantCultureIgnoreCase);
+                                            }
+
+                                            if (index != -1)
+                                            {
+                                                index++;
+                                            }
+                                        }
+
+                                        if (index == -1)
+                                        {
+                                            index = 0;
+                                        }
+
+                                        safeBody = safeBody.Insert(index, template.HtmlProcessed);
+                                        safeBody.Insert(endIndex, MailConstants.EndBodyComment);
+                                    }
+                               
+                                    // Reverse order because Remove(i) shifts every later index down.
+                                    // Matching is by FileName, so every attachment sharing a name with
+                                    // an uploaded one is removed.
+                                    for (int i = mail.Attachments.Count; i > 0; i--)
+                                    {
+                                        Attachment attachment = mail.Attachments[i];
+                                        if (attachInfoList.Exists(a => a.FileName == attachment.FileName))
+                                        {
+                                            mail.Attachments.Remove(i);
+                                        }
+                                    }
+                                
+                                    if (mail.BodyFormat == OlBodyFormat.olFormatPlain)
+                                    {
+                                        mail.Body += template.TextProcessed;
                                     }
                                     else
                                     {
-                                        index = safeBody.IndexOf("<html", StringComparison.InvariantCultureIgnoreCase);
-                                        if (index != -1)
-                                        {
-                                            index = safeBody.IndexOf(MailConstants.Greater, index, StringComparison.InvariantCultureIgnoreCase);
-                                        }
-
-                                        if (index != -1)
-                                        {
-                                            index++;
-                                        }
+                                        mail.HTMLBody = safeBody;
                                     }
 
-                                    if (index == -1)
-                                    {
-                                        index = 0;
-                                    }
-
-                                    safeBody = safeBody.Insert(index, template.HtmlProcessed);
-                                    safeBody.Insert(endIndex, MailConstants.EndBodyComment);
+                                    return;
                                 }
-                               
-                                // Reverse order because Remove(i) shifts every later index down.
-                                // Matching is by FileName, so every attachment sharing a name with
-                                // an uploaded one is removed.
-                                for (int i = mail.Attachments.Count; i > 0; i--)
-                                {
-                                    Attachment attachment = mail.Attachments[i];
-                                    if (attachInfoList.Exists(a => a.FileName == attachment.FileName))
-                                    {
-                                        mail.Attachments.Remove(i);
-                                    }
-                                }
-                                
-                                if (mail.BodyFormat == OlBodyFormat.olFormatPlain)
-                                {
-                                    mail.Body += template.TextProcessed;
-                                }
-                                else
-                                {
-                                    mail.HTMLBody = safeBody;
-                                }
-
-                                return;
                             }
                             catch (Exception ex)
                             {
@@ -777,7 +782,8 @@ namespace ElbeRia.OutlookAddin
                         }
                     }
 
-                    // Reached when nothing was uploaded, for instance AboveX below the threshold.
+                    // Reached when nothing was uploaded, for instance AboveX below the threshold
+                    // or a failed upload sent anyway.
                     // Placeholder attachments are swapped for the original files so recipients get
                     // real content instead of zero-byte files.
                     if (attachInfoList.Count > 0)

@@ -39,9 +39,9 @@ namespace ElbeRia.OutlookAddin
         public const string MessageBox_CantConnectToService_text = "Cannot connect to the ElbeRia service, so the files cannot be uploaded.\n\nSend the message with the files attached?";
 
         /// <summary>
-        /// No link came back: Yes cancels the send, No sends the mail as it is prepared.
+        /// No link came back: Yes cancels the send, No sends the mail with its files attached.
         /// </summary>
-        public const string MessageBox_ElbeRiaFailureWantToSendUncompressed_text = "ElbeRia could not upload the files.\n\nCancel sending? (No sends the message without the files.)";
+        public const string MessageBox_ElbeRiaFailureWantToSendUncompressed_text = "ElbeRia could not upload the files.\n\nCancel sending? (No sends the message with the files attached.)";
 
         /// <summary>
         /// Yes sends the mail as it stands, No cancels the send.
