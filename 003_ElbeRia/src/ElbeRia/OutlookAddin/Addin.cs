@@ -502,7 +502,7 @@ namespace ElbeRia.OutlookAddin
 
         /// <summary>
         /// ItemSend handler. Setting Cancel to true stops the send. Any exception not caught inside
-        /// is handled at the end without setting Cancel, so the mail still goes out.
+        /// is handled at the end, and the mail still goes out unless it holds big-file placeholders.
         /// </summary>
         void mySendItemEvent(object item, ref bool Cancel)
         {
@@ -810,6 +810,19 @@ namespace ElbeRia.OutlookAddin
             catch (Exception ex)
             {
                 ErrorHandler.HandleException(ex);
+                // A mail that still holds big-file placeholders is held back, so they don't go out
+                // as empty files.
+                try
+                {
+                    if (GetAttachListInfo((MailItem)item).Exists(a => a.IsBigFile))
+                    {
+                        Cancel = true;
+                    }
+                }
+                catch (Exception placeholderEx)
+                {
+                    ErrorHandler.HandleException(placeholderEx);
+                }
             }
         }
 
