@@ -30,9 +30,9 @@ namespace ElbeRia.OutlookAddin.Helpers
         /// </summary>
         public void Init()
         {
-            // FromCurrentSynchronizationContext throws when Current is null, so a context is
-            // installed first.
-            if (System.Threading.SynchronizationContext.Current == null) SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
+            // FromCurrentSynchronizationContext throws when Current is null, so this thread's
+            // dispatcher context is installed first; UIScheduler then runs its tasks on this thread.
+            if (System.Threading.SynchronizationContext.Current == null) SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Dispatcher.CurrentDispatcher));
             UIScheduler = TaskScheduler.FromCurrentSynchronizationContext();
             this.Init(this.UIScheduler);
 
