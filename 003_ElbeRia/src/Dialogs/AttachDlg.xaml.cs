@@ -68,10 +68,11 @@ namespace Dialogs
 
 		private void OnSaveOnly(object sender, RoutedEventArgs e)
 		{
-			// A null DialogResult does not close the window, so this choice is only recorded for
-			// GetDialogResult.
+			// A null DialogResult does not close the window, so it is closed here; the choice is
+			// recorded for GetDialogResult.
 			this.SetResult(null);
 			this.DialogResult = null;
+			this.Close();
 		}
 
 		private void SetResult(bool? result)
