@@ -177,6 +177,9 @@ namespace Microsoft.Office.Interop.Outlook
 	{
 		[return: MarshalAs(UnmanagedType.Struct)]
 		object GetProperty([In][MarshalAs(UnmanagedType.BStr)] string SchemaName);
+
+		[return: MarshalAs(UnmanagedType.BStr)]
+		string BinaryToString([In][MarshalAs(UnmanagedType.Struct)] object Value);
 	}
 
 	[ComImport, Guid("00063006-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]

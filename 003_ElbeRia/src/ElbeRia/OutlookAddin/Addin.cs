@@ -1182,14 +1182,15 @@ namespace ElbeRia.OutlookAddin
             {
                 return null;
             }
-            string str = "http://schemas.microsoft.com/mapi/proptag/0x0C1E001E";
+            // The sender's entry id, a binary property, read as the hex text GetAddressEntryFromID takes.
+            string str = "http://schemas.microsoft.com/mapi/proptag/0x0C190102";
             if (sourceMailItem.SenderEmailType == "EX")
             {
                 AddressEntry addressEntryFromID = null;
                 try
                 {
                     dynamic propertyValue = sourceMailItem.PropertyAccessor.GetProperty(str);
-                    string str3 = sourceMailItem.PropertyAccessor.GetProperty(propertyValue);
+                    string str3 = sourceMailItem.PropertyAccessor.BinaryToString(propertyValue);
                     addressEntryFromID = outlookApplication.Session.GetAddressEntryFromID(str3);
                 }
                 catch (Exception ex)
