@@ -14,7 +14,7 @@ namespace ElbeRia.OutlookAddin
 		/// </summary>
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			if (targetType.IsAssignableFrom(typeof(Boolean)) && targetType.IsAssignableFrom(typeof(String)))
+			if (!targetType.IsAssignableFrom(typeof(Boolean)) && !targetType.IsAssignableFrom(typeof(String)))
 			{
 				throw new ArgumentException("target type might be only boolean or string");
 			}
