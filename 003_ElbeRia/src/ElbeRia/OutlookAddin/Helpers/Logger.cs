@@ -77,6 +77,7 @@ namespace ElbeRia.OutlookAddin.Helpers
                 _workerActive.Reset();
                 // Waits until the worker has drained the queue and closed the file.
                 _workerThread.Join();
+                _workerActive.Dispose();
             }
 
             IsDisposed = true;
@@ -125,6 +126,8 @@ namespace ElbeRia.OutlookAddin.Helpers
             catch (Exception ex)
             {
                 ErrorHandler.HandleException(ex, false, false);
+                // Nothing more can be written, so Log refuses further records.
+                IsDisposed = true;
             }
         }
 
