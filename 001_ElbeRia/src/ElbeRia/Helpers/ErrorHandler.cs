@@ -22,13 +22,11 @@ namespace ElbeRia.Helpers
                 {
                     if (!string.IsNullOrEmpty(message))
                         message += "\n\n";
-                    message += ex.Message + "\n" + ex.StackTrace;
                     string tabs = "\n";
                     for (int i = 0; i < exLevel; i++)
                         tabs += "\t";
-                    // This re-indents the whole text built so far, so indentation adds up. With
-                    // one inner exception, every line break in the result is followed by one tab.
-                    message = message.Replace("\n", tabs);
+                    // Each exception's own lines are indented by its nesting level.
+                    message += (ex.Message + "\n" + ex.StackTrace).Replace("\n", tabs);
                     ex = ex.InnerException;
                     exLevel++;
                 }
