@@ -32,9 +32,9 @@ namespace App.Converters
                 if (this.SetProperty(ref current, value, c.en(619987081)))
                 {
 					// The private setter discards the assigned value and only announces the
-					// change; the getter always reads the notification.
-					ProgressLeft = current;
+					// change; the getter always reads the notification, so it is stored first.
 					ProgressNotification.Maximum = current;
+					ProgressLeft = current;
                     OnPropertyChanged(c.en(619987127));
                     OnPropertyChanged(c.en(619987117));
                     string message = string.Empty;
@@ -60,9 +60,9 @@ namespace App.Converters
                 double current = ProgressNotification.Value;
                 if (this.SetProperty(ref current, value, c.en(619987270)))
                 {
-					// Same order as the Maximum setter: announce, store, then rebuild the message.
-					ProgressLeft = current;
+					// Same order as the Maximum setter: store, announce, then rebuild the message.
 					ProgressNotification.Value = current;
+					ProgressLeft = current;
                     OnPropertyChanged(c.en(619987127));
                     OnPropertyChanged(c.en(619987117));
                     string message = string.Empty;
