@@ -55,6 +55,6 @@ internal sealed class ProgressReport : ProgressBase, IProgressItem, INotificatio
 
     public double ProgressPercentage
     {
-        get { return 100d * Value / Maximum; }
+        get { return Maximum == 0 ? 0 : 100d * Value / Maximum; }
     }
 }
