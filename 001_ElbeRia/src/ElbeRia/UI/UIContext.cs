@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Threading;
 
 namespace ElbeRia.UI
 {
@@ -24,8 +25,9 @@ namespace ElbeRia.UI
 
         public void Init()
         {
+            // The thread's dispatcher context, so UIScheduler runs its tasks on this thread.
             if (SynchronizationContext.Current == null)
-                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(Dispatcher.CurrentDispatcher));
 
             this.UIScheduler = TaskScheduler.FromCurrentSynchronizationContext();
             Init(this.UIScheduler);
