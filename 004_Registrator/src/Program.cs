@@ -27,7 +27,7 @@ namespace Registrator
 			// /x64 only changes which regasm.exe is run; the in-process branch ignores it.
 			bool bx64 = parameters.Contains("/x64");
 			bool bLog = parameters.Contains("/log");
-			bool bCOM = parameters.Contains("/regasm");
+			bool bRegasm = parameters.Contains("/regasm");
 
 			// Exits with 0 and does nothing when neither register nor unregister is asked for.
 			if(!bRegister && !bUnregister) return 0;
@@ -38,7 +38,7 @@ namespace Registrator
 					Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
 				string addinPath = Path.Combine(addinDir, "ElbeRia.OutlookAddin.dll");
 
-				if(bCOM)
+				if(bRegasm)
 				{
 					string regasmPath = GetRegasmPath(bx64);
 					string output = null;
