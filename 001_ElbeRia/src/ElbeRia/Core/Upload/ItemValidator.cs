@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ElbeRia.Helpers;
-using ElbeRia.Texmpltes;
+using ElbeRia.Templates;
 
 namespace ElbeRia.Core.Upload
 {

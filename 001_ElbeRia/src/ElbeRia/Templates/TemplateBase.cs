@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Text;
 
-namespace ElbeRia.Texmpltes
+namespace ElbeRia.Templates
 {
     /// <summary>
     /// What the generated templates call of their base: the text being built, Write and the

@@ -1,4 +1,4 @@
-namespace ElbeRia.Texmpltes {
+namespace ElbeRia.Templates {
     using System;
     using ElbeRia.Data;
     using ElbeRia.Core;
