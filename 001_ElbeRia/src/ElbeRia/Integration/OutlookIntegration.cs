@@ -1,152 +1,151 @@
 using System;
-using System.Net.Mail;
-using System.Windows.Threading;
-using ElbeRia.Common.Helpers;
-using ElbeRia.Common.UI.Windows;
+using System.Linq;
+using System.Windows;
+using ElbeRia.Controls;
 using ElbeRia.Core;
-using ElbeRia.Core.Factory;
 using ElbeRia.Core.Upload;
 using ElbeRia.Data;
-using ElbeRia.Integration.Factory;
+using ElbeRia.Exceptions;
+using ElbeRia.Helpers;
 using ElbeRia.Models;
+using ElbeRia.Models.Handler;
+using ElbeRia.Models.Messages;
+using ElbeRia.Windows;
 using System.Collections.Generic;
-using System.Linq;
-using Converters;
 
 namespace ElbeRia.Integration
 {
 	public class OutlookIntegration : IOutlookIntegration
 	{
-		public OutlookIntegration()
-		{
-		}
-		/// <summary>
-		/// Registers an upload for an outgoing mail and returns the absolute URI of its download
-		/// link. Any failure returns null, and exceptions go to ErrorHandler instead of being
-		/// thrown.
-		/// </summary>
 		public string AddUploadItem(string subject, string sender, string recipientsString, List<string> files)
 		{
 			try
 			{
-				// Marking this as an Outlook start makes SettingsValidAndDefined return true even
-				// without a stored SMTP password.
-				DataStore.Get<FBSettings>().StartedWithOutlook = true;
-				DataStore.Get<FBSettings>().OutlookAccounts = new List<string>() { sender };
-				sender = GetSenderFromIdentity(sender);
+				Singletons.Instance<FBSettings>().StartedWithOutlook = true;
+				// The sender argument is stored as the only Outlook account.
+				Singletons.Instance<FBSettings>().OutlookAccounts = new List<string>() { sender };
+				
+				sender = EnsureSender(sender);
 
+				// Settings are checked after the account fields are set, so those values stay
+				// changed even when this throws.
 				if (!FBSettings.SettingsValidAndDefined)
-				{
-					throw new SettingsInvalidException();
-				}
+					throw new FBSettingsNotValidException();
 
-				if (String.IsNullOrEmpty(subject))
-				{
-					subject = "No Subject";
-				}
-				var item = new UploadItem()
+                if (string.IsNullOrEmpty(subject)) subject = "ElbeRia transfer";
+
+
+				var uploadItem = new UploadItem()
 				{
 					Subject = subject,
-					MessageBody = String.Empty,
+					MessageBody = "",
 					Sender = sender,
 					Recipients = recipientsString.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList()
 				};
 
-				var response = HttpHandler.UploadFilesViaRest(item);
-				if (response == null)
+				// Every server step must succeed in order: file name, then download link, then
+				// short link. Any null result stops the queueing and returns null.
+				var fileNameResp = HandlerHelper.GetUploadFileName(uploadItem);
+
+				if (fileNameResp == null)
+					return null;
+
+				files.ForEach(x => uploadItem.AddFileToUpload(new UploadFile() { LocalFileName = x }));
+
+				var downloadUrl = HandlerHelper.GetDownloadUrl(fileNameResp.FileName, sender, recipientsString, fileNameResp.FileId, subject, true, false);
+
+
+				if (downloadUrl == null)
+					return null;
+
+				var info = new BaseUploadInfo();
+				info.UploadId = fileNameResp.FileId;
+				uploadItem.UploadInfo = info;
+
+				uploadItem.RemoteFileUrl = HandlerHelper.ShortenUrl(downloadUrl);
+
+				if (uploadItem.RemoteFileUrl == null)
 				{
 					return null;
 				}
 
-				// Files are attached only after the REST call has returned a response.
-				files.ForEach(f => item.AddFileToUpload(new UploadFile() { LocalFileName = f }));
-				var uploadUri = HttpHandler.GetUploadCompletedUri(response.FileName, sender, recipientsString, response.FileId,
-					subject, true, false);
-				if (uploadUri == null)
-				{
-					return null;
-				}
-				item.UploadInfo = new BaseUploadInfo { UploadId = response.FileId };
-				item.RemoteFileUrl = HttpHandler.AddWeblinkByNotifyingServer(uploadUri);
-				if (item.RemoteFileUrl == null)
-				{
-					return null;
-				}
+				uploadItem.IsOutlookItem = true;
 
-				item.IsOutlookItem = true;
+				// The queue is updated on the send window's dispatcher thread, since it may be
+				// bound to the UI.
+				UnclosableWindow.Instance<Converters.UploadWindow>().Dispatcher.Invoke(new Action(() => Singletons.Instance<UploadQueue>().AddItem(uploadItem)));
 
-				// The queue is changed on the upload window's dispatcher. Invoke waits until the
-				// item is queued, so the link is returned only after that.
-				UnclosableWindow.Instance<UploadWindow>().Dispatcher.Invoke((Action)delegate
-				{
-					DataStore.Get<UploadQueue>().InsertAtTopAndUpload(item);
-				});
-				return item.RemoteFileUrl.AbsoluteUri;
+				return uploadItem.RemoteFileUrl.AbsoluteUri;
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleException(ex);
+				ErrorHandler.WriteError(ex);
 				return null;
 			}
 		}
 
-		private string GetSenderFromIdentity(string result)
+		private string EnsureSender(string sender)
 		{
 			try
 			{
-				MailAddress address = null;
+				System.Net.Mail.MailAddress senderAsEmail = null;
+
 				try
 				{
-					address = new MailAddress(result);
+					senderAsEmail = new System.Net.Mail.MailAddress(sender);
 				}
-				catch
+				catch { }
+
+				if (senderAsEmail == null)
 				{
-				}
-				if (address == null)
-				{
-					var results = result.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
-					foreach (var s in results)
+					var sendersPatrs = sender.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+
+					foreach (var senderPart in sendersPatrs)
 					{
-						try
-						{
-							address = new MailAddress(s);
-						}
-						catch
-						{
-						}
-						if (address != null) break;
+						try { senderAsEmail = new System.Net.Mail.MailAddress(senderPart); }
+						catch { }
+
+						if (senderAsEmail != null) return senderAsEmail.Address;
 					}
 
-					return address == null ? result : address.Address;
+					return sender;
 				}
-				return address.Address;
+
+				return senderAsEmail.Address;
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleException(ex);
-				return result;
+				ErrorHandler.WriteError(ex);
+				return sender;
 			}
+
 		}
 
 		public string RequestFiles(string subject, string sender, List<string> requestFrom)
 		{
 			try
 			{
-				DataStore.Get<FBSettings>().StartedWithOutlook = true;
-				var item = new FileRequestItem();
-				if (!String.IsNullOrEmpty(subject))
-				{
-					item.Subject = subject;
-				}
-				// Only the first entry of requestFrom is used. An empty list throws here, which is
-				// caught and returns null.
-				return HttpHandler.GetFileRequestWeblink(item, requestFrom[0], sender).AbsoluteUri;
+				Singletons.Instance<FBSettings>().StartedWithOutlook = true;
+
+				var message = new RequestFilesMessage();
+
+				if (!string.IsNullOrEmpty(subject))
+					message.Subject = subject;
+
+
+				// Only the first requestFrom entry is used; an empty list throws and the method
+				// returns null. A failed shortening also returns null, through the
+				// NullReferenceException.
+				var uploadItemUrl = HandlerHelper.GetRequestFilesUploadUrl(message, requestFrom[0], sender);
+				return uploadItemUrl.AbsoluteUri;
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleException(ex);
+				ErrorHandler.WriteError(ex, false, false);
 				return null;
 			}
+
+
 		}
 
 		public void CheckConnection()
@@ -156,7 +155,7 @@ namespace ElbeRia.Integration
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleException(ex);
+				ErrorHandler.WriteError(ex, false, false);
 			}
 		}
 
@@ -164,11 +163,11 @@ namespace ElbeRia.Integration
 		{
 			try
 			{
-				DataStore.Get<FBSettings>().OutlookAccounts = accountEmailAddresses;
+				Singletons.Instance<FBSettings>().OutlookAccounts = accountEmailAddresses;
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleException(ex);
+				ErrorHandler.WriteError(ex, false, false);
 			}
 		}
 	}

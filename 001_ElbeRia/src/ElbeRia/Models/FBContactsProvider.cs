@@ -2,179 +2,137 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Windows;
+using System.Linq;
 using System.Xml.Serialization;
-using ElbeRia.Common.Helpers;
 using ElbeRia.Core;
 using ElbeRia.Helpers;
-using ElbeRia.PostSharp;
 using Microsoft.Office.Interop.Outlook;
-
 using Application = Microsoft.Office.Interop.Outlook.Application;
 
 namespace ElbeRia.Models
 {
-	/// <summary>
-	/// A contact list stored as a singleton. Only AllContacts is serialized; SearchContacts and
-	/// SearchText are not stored.
-	/// </summary>
-	[XmlType("FBContactsProvider")]
-	[Singleton("FBContactsProvider.xml")]
-	public class FBContactsProvider : NotifyObject
-	{
-		#region Fields
-
-		[XmlIgnore]
-		public ObservableCollection<FBContact> SearchContacts = new ObservableCollection<FBContact>();
-
-		public List<FBContact> AllContacts = new List<FBContact>();
-
-		private string searchText;
-
-		#endregion
-
-		#region Constructor
-
-		public FBContactsProvider()
-		{
-			// SearchText changes are announced through NotifyDependentProperty, and this handler
-			// reruns the filter on them.
-			PropertyChanged += OnPropertyChanged;
-		}
+    [XmlType("FBContactsProvider")]
+    [Singleton("FBContactsProvider.xml")]
 
 
-		private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
-		{
-			if (e.PropertyName.Equals("SearchText"))
-			{
-				FilterContacts();
-			}
-		}
+    public class FBContactsProvider : NotifyObject
+    {
+        /// <summary>
+        /// Rebuilt from AllContacts on each filter, so it is not persisted; only AllContacts is
+        /// saved.
+        /// </summary>
+        [XmlIgnore]
+        public ObservableCollection<FBContact> SearchContacts = new ObservableCollection<FBContact>();
+        public List<FBContact> AllContacts = new List<FBContact>();
 
+        
+        #region SearchText
+        [XmlIgnore]
+        public string SearchText { get; set; }
+        #endregion
 
+        
 
-		#endregion
+        public FBContactsProvider()
+        {
+            PropertyChanged += FBContactsProvider_PropertyChanged;
+        }
 
+        private void FBContactsProvider_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Filtering is driven by the SearchText change notification, so the setter must raise
+            // PropertyChanged for the list to update.
+            if (e.PropertyName.Equals("SearchText"))
+                FilterContacts();
+        }
 
-		#region Methods
+        public void FilterContacts()
+        {
+            SearchContacts.Clear();
+           // An empty or null search text shows every contact; otherwise matching is a
+           // case-insensitive substring test on the contact's ToString().
+           AllContacts.FindAll(x => string.IsNullOrEmpty(SearchText) || x.ToString().ToLower().Contains(SearchText.ToString().ToLower()))
+                .ForEach(x => SearchContacts.Add(x));
+            NotifyPropertyChanged("SearchContacts");
+        }
 
-		public void FilterContacts()
-		{
-			SearchContacts.Clear();
-			// A case-insensitive substring match on the ToString form, so both name and address
-			// can match. A null or empty SearchText keeps every contact.
-			AllContacts.FindAll(a => string.IsNullOrEmpty(SearchText) || a.ToString().ToLower().Contains(SearchText.ToString().ToLower()))
-				.ForEach(AddToSearchList);
+        public void LoadContacts()
+        {
+            try
+            {
 
-			// Notify all clients that the search results changed
-			RaisePropertyChanged("SearchContacts");
-		}
+                var app = new Application();
 
+                var galContacts = EnumerateGAL(app);
+                galContacts.ForEach(x => AddToContactsList(x));
 
+                Microsoft.Office.Interop.Outlook.MAPIFolder contactsFolder = app.Session.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderContacts);
+                Items contactsItems = contactsFolder.Items;
+                for (int i = 0; i < contactsItems.Count; i++)
+                {
+                    // Outlook item collections are 1-based, so index i maps to item i + 1; casting
+                    // to ContactItem throws if the folder holds a distribution list or other item
+                    // type, which lands in the catch below.
+                    ContactItem contact = (ContactItem)contactsItems[i + 1];
+                    if (contact.Email1AddressType == "SMTP")
+                        AddToContactsList(new FBContact() { Name = contact.FullName, Email = contact.Email1Address });
+                }
 
-		public void LoadContacts()
-		{
-			try
-			{
-				Application outlookApp = new Application();
-				// Search the default Active Directory and the private contacts
-				LoadLDAPContacts(outlookApp).ForEach(AddToContactsList);
+                // Saved only when both sources were read without error, so a partial load is never
+                // written to disk.
+                Singletons.SaveSingleton<FBContactsProvider>();
+            }
+            catch (System.Exception e)
+            {
+                ErrorHandler.WriteError(e, false, false);
+                ErrorHandler.ShowMessage("Error Occured during fetching Outlook contacts.");
+            }
+            // Runs even after a failure so the search list reflects whatever was gathered before
+            // the exception.
+            FilterContacts();
+        }
 
-				Items outlookContactItems = outlookApp.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts).Items;
-				for (int i = 0; i < outlookContactItems.Count; i++)
-				{
-					// Outlook collections are 1-based, hence i + 1.
-					var outlookContactItem = (ContactItem)outlookContactItems[i + 1];
-					// Only include SMTP
-					if (outlookContactItem.Email1AddressType == "SMTP")
-					{
-						AddToContactsList(new FBContact { Name = outlookContactItem.FullName, Email = outlookContactItem.Email1Address });
-					}
+       
 
-				}
-				DataStore.Refresh<FBContactsProvider>();
-			}
-			catch (System.Exception ex)
-			{
-				ErrorHandler.HandleException(ex);
-				MessageBox.Show("You need to install outlook and have an Mailbox in your Exchange server");
-			}
-			// This runs even after a failure, so the search list shows whatever was loaded.
-			FilterContacts();
-		}
+        public void AddToContactsList(FBContact contact)
+        {
+            // Contacts are keyed by e-mail compared case-insensitively; a later duplicate only
+            // overwrites the name, so personal contacts added after the directory win on display
+            // name. A null Email on either side throws here.
+            var existingContact = AllContacts.Find(x => x.Email.ToLower().Equals(contact.Email.ToLower()));
+            if (existingContact == null)
+                AllContacts.Add(contact);
+            else
+                existingContact.Name = contact.Name;
+        }
 
+        private List<FBContact> EnumerateGAL(Application app)
+        {
+            List<FBContact> res = new List<FBContact>();
+            AddressList gal = app.Session.GetGlobalAddressList();
+            if (gal != null)
+            {
+                for (int i = 1; i <= gal.AddressEntries.Count; i++)
+                {
+                    AddressEntry addressItem = gal.AddressEntries[i];
 
-
-		public void AddToContactsList(FBContact contact)
-		{
-			// The e-mail address is the key, compared ignoring case. A duplicate only updates the
-			// name and keeps the first object in the list.
-			var listContact = AllContacts.Find(a => a.Email.ToLower().Equals(contact.Email.ToLower()));
-			if (listContact == null)
-			{
-				AllContacts.Add(contact);
-			}
-			else
-			{
-				listContact.Name = contact.Name;
-			}
-		}
-
-		List<FBContact> LoadLDAPContacts(Application outlookApp)
-		{
-			var contacts = new List<FBContact>();
-
-
-			AddressList addressList = outlookApp.Session.GetGlobalAddressList();
-
-			if (addressList != null)
-			{
-				// The address entries are 1-based as well.
-				for (int i = 1; i <= addressList.AddressEntries.Count; i++)
-				{
-					AddressEntry addressEntry = addressList.AddressEntries[i];
-
-					if (addressEntry.AddressEntryUserType == OlAddressEntryUserType.olExchangeUserAddressEntry ||
-						addressEntry.AddressEntryUserType == OlAddressEntryUserType.olExchangeRemoteUserAddressEntry)
-					{
-						ExchangeUser exchangeUser = addressEntry.GetExchangeUser();
-						contacts.Add(new FBContact { Name = exchangeUser.Name, Email = exchangeUser.PrimarySmtpAddress });
-					}
-
-					if (addressEntry.AddressEntryUserType == OlAddressEntryUserType.olExchangeDistributionListAddressEntry)
-					{
-						ExchangeDistributionList exchangeDistributionList = addressEntry.GetExchangeDistributionList();
-						contacts.Add(new FBContact { Name = exchangeDistributionList.Name, Email = exchangeDistributionList.PrimarySmtpAddress });
-					}
-				}
-			}
-			return contacts;
-		}
-
-
-
-		#endregion
-
-
-
-		#region Properties
-
-		[XmlIgnore]
-		[NotifyDependentProperty("SearchText")]
-		public string SearchText
-		{
-			get { return searchText; }
-			set
-			{
-				searchText = value;
-			}
-		}
-
-		private void AddToSearchList(FBContact contact)
-		{
-			SearchContacts.Add(contact);
-		}
-
-		#endregion
-	}
+                    // Distribution lists are kept alongside users so whole groups can be chosen as
+                    // recipients.
+                    if (addressItem.AddressEntryUserType == OlAddressEntryUserType.olExchangeUserAddressEntry ||
+                        addressItem.AddressEntryUserType == OlAddressEntryUserType.olExchangeRemoteUserAddressEntry)
+                    {
+                        ExchangeUser exchangUser = addressItem.GetExchangeUser();
+                        res.Add(new FBContact() { Name = exchangUser.Name, Email = exchangUser.PrimarySmtpAddress });
+                    }
+                    if (addressItem.AddressEntryUserType ==
+                        OlAddressEntryUserType.olExchangeDistributionListAddressEntry)
+                    {
+                        ExchangeDistributionList dlItem = addressItem.GetExchangeDistributionList();
+                        res.Add(new FBContact() { Name = dlItem.Name, Email = dlItem.PrimarySmtpAddress });
+                    }
+                }
+            }
+            return res;
+        }
+    }
 }
