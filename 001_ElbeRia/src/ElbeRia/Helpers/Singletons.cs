@@ -83,15 +83,15 @@ namespace ElbeRia.Helpers
 
             string filename = singletonAttribute == null ? typeof (T).Name : Path.GetFileNameWithoutExtension(singletonAttribute.FileName);
 
-            string extenstion = singletonAttribute == null ? "" : Path.GetExtension(singletonAttribute.FileName);
+            string extension = singletonAttribute == null ? "" : Path.GetExtension(singletonAttribute.FileName);
             // ".Debug" is always inserted before the extension, so a type with no attribute maps
             // to "FBSettings.Debug.xml" and one with FileName "app.cfg" maps to "app.Debug.cfg".
-            extenstion = ".Debug" + (String.IsNullOrWhiteSpace(extenstion) ? ".xml" : extenstion);
+            extension = ".Debug" + (String.IsNullOrWhiteSpace(extension) ? ".xml" : extension);
 
-            return Path.Combine(folder, filename + extenstion);
+            return Path.Combine(folder, filename + extension);
         }
 
-        public static bool SingletoneFileExists<T>()
+        public static bool SingletonFileExists<T>()
             where T : new()
         {
             try
@@ -113,7 +113,7 @@ namespace ElbeRia.Helpers
         /// Returns default(T) on any read, decrypt or parse failure instead of throwing, so a bad
         /// file falls back to a fresh instance in Instance&lt;T&gt;.
         /// </summary>
-        private static T DeserealizeObjectFromFile<T>(string filePath)
+        private static T DeserializeObjectFromFile<T>(string filePath)
         {
             try
             {
@@ -131,9 +131,9 @@ namespace ElbeRia.Helpers
                 {
                     xml = File.ReadAllText(filePath);
                 }
-                var serialzer = new XmlSerializer(typeof (T));
+                var serializer = new XmlSerializer(typeof (T));
                 var reader = new StringReader(xml);
-                return (T) serialzer.Deserialize(reader);
+                return (T) serializer.Deserialize(reader);
             }
             catch (Exception ex)
             {
@@ -162,16 +162,16 @@ namespace ElbeRia.Helpers
             try
             {
                 string xml = null;
-                var serialzer = new XmlSerializer(typeof (T));
+                var serializer = new XmlSerializer(typeof (T));
                 var stringWriter = new StringWriter();
-                serialzer.Serialize(stringWriter, anObject);
+                serializer.Serialize(stringWriter, anObject);
 
                 var singletonAttribute =
                     typeof (T).GetCustomAttributes(true).FirstOrDefault(
                         x => x.GetType().Equals(typeof (CryptoSerializableAttribute))) as CryptoSerializableAttribute;
 
                 // Types marked CryptoSerializable are stored as encrypted text and must be read
-                // back through the matching decrypt in DeserealizeObjectFromFile.
+                // back through the matching decrypt in DeserializeObjectFromFile.
                 if (singletonAttribute != null)
                 {
                     xml = TripleDESCrypt.EncryptString(stringWriter.ToString());
@@ -221,7 +221,7 @@ namespace ElbeRia.Helpers
                 {
                     if (File.Exists(instanceFileName))
                     {
-                        outInstance = DeserealizeObjectFromFile<T>(instanceFileName);
+                        outInstance = DeserializeObjectFromFile<T>(instanceFileName);
 
                         if (outInstance != null && outInstance.GetType() == typeof (T))
                             tempInstance = outInstance;
@@ -243,7 +243,7 @@ namespace ElbeRia.Helpers
                             if (File.Exists(overrideFileName))
                             {
                                 var overridePropertiesInstance =
-                                    DeserealizeObjectFromFile<T>(overrideFileName) as IOverrideProperties;
+                                    DeserializeObjectFromFile<T>(overrideFileName) as IOverrideProperties;
 
                                 (tempInstance as IOverrideProperties).OverrideProperties(
                                     overridePropertiesInstance);

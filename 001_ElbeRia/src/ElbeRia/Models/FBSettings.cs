@@ -280,7 +280,7 @@ namespace ElbeRia.Models
 				{
 					return true;
 				}
-				return Singletons.SingletoneFileExists<FBSettings>() && !String.IsNullOrEmpty(settings.SmtpPassword);
+				return Singletons.SingletonFileExists<FBSettings>() && !String.IsNullOrEmpty(settings.SmtpPassword);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace ElbeRia.Models
 			get
 			{
 				// The same check, ignoring the Outlook flag.
-				return Singletons.SingletoneFileExists<FBSettings>() && !String.IsNullOrEmpty(Singletons.Instance<FBSettings>().SmtpPassword);
+				return Singletons.SingletonFileExists<FBSettings>() && !String.IsNullOrEmpty(Singletons.Instance<FBSettings>().SmtpPassword);
 			}
 		}
 
