@@ -98,9 +98,9 @@ namespace ElbeRia.Integration
 
 				if (senderAsEmail == null)
 				{
-					var sendersPatrs = sender.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+					var senderParts = sender.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 
-					foreach (var senderPart in sendersPatrs)
+					foreach (var senderPart in senderParts)
 					{
 						try { senderAsEmail = new System.Net.Mail.MailAddress(senderPart); }
 						catch { }

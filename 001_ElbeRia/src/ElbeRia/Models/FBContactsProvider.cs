@@ -121,8 +121,8 @@ namespace ElbeRia.Models
                     if (addressItem.AddressEntryUserType == OlAddressEntryUserType.olExchangeUserAddressEntry ||
                         addressItem.AddressEntryUserType == OlAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                     {
-                        ExchangeUser exchangUser = addressItem.GetExchangeUser();
-                        res.Add(new FBContact() { Name = exchangUser.Name, Email = exchangUser.PrimarySmtpAddress });
+                        ExchangeUser exchangeUser = addressItem.GetExchangeUser();
+                        res.Add(new FBContact() { Name = exchangeUser.Name, Email = exchangeUser.PrimarySmtpAddress });
                     }
                     if (addressItem.AddressEntryUserType ==
                         OlAddressEntryUserType.olExchangeDistributionListAddressEntry)

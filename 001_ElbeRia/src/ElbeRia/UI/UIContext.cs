@@ -42,9 +42,9 @@ namespace ElbeRia.UI
             _resolverWindow.Hide();
         }
 
-        public void ExecuteOnUiThread(Delegate method, params object[] paramters)
+        public void ExecuteOnUiThread(Delegate method, params object[] parameters)
         {
-            _resolverWindow.Dispatcher.Invoke(method, paramters);
+            _resolverWindow.Dispatcher.Invoke(method, parameters);
         }
 
         public void Init(TaskScheduler uiScheduler)
