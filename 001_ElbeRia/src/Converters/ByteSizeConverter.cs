@@ -9,17 +9,17 @@ namespace Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            long _x_Result = 0;
-            long.TryParse(value.ToString(), out _x_Result);
+            long bytes = 0;
+            long.TryParse(value.ToString(), out bytes);
 
             string[] SIZE_SUFFIXES = { "bytes", "Kb", "Mb", "Gb", "Tb", "Pb" };
 
-            var _df_FileLenght = (double)_x_Result;
+            var size = (double)bytes;
 
             int i = 0;
-            for (i = 0; _df_FileLenght > 1024 && i < SIZE_SUFFIXES.Length - 1; _df_FileLenght /= 1024, i++) { }
+            for (i = 0; size > 1024 && i < SIZE_SUFFIXES.Length - 1; size /= 1024, i++) { }
 
-            return String.Format("{0:0.##} {1}", _df_FileLenght, SIZE_SUFFIXES[i]);
+            return String.Format("{0:0.##} {1}", size, SIZE_SUFFIXES[i]);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

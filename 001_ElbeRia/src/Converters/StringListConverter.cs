@@ -14,16 +14,16 @@ namespace Converters
             if (value == null)
                 return string.Empty;
 
-            var _lst_Rcps = (List<string>)value;
+            var recipients = (List<string>)value;
 
-            string _s_Value = string.Empty;
+            string text = string.Empty;
 
-            _lst_Rcps.ForEach(o =>
+            recipients.ForEach(o =>
             {
-                _s_Value += (_s_Value == string.Empty ? string.Empty : ";") + o;
+                text += (text == string.Empty ? string.Empty : ";") + o;
             });
 
-            return _s_Value;
+            return text;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -8,9 +8,9 @@ namespace Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var _typ_Status = (ElbeRia.Core.ItemUploadStatus)value;
+            var status = (ElbeRia.Core.ItemUploadStatus)value;
 
-            switch (_typ_Status)
+            switch (status)
             {
                 case default(ElbeRia.Core.ItemUploadStatus):
                     return Visibility.Visible;
