@@ -15,9 +15,7 @@ namespace Converters
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
-            var _iVal = System.Convert.ToInt32(value);
-
-            return (_iVal == 1 ? 1 : 0) == 1;
+            return System.Convert.ToInt32(value) == 1;
 
         }
     }

@@ -12,7 +12,7 @@ namespace Converters
 
             switch (status)
             {
-                case default(ElbeRia.Core.ItemUploadStatus):
+                case ElbeRia.Core.ItemUploadStatus.Queued:
                     return Visibility.Visible;
                 case ElbeRia.Core.ItemUploadStatus.Uploading:
                     return Visibility.Visible;
