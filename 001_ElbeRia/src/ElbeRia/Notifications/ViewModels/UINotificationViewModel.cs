@@ -152,17 +152,13 @@ namespace ElbeRia.Notifications.ViewModels
 			Notification = notification;
 			SourceVM = sourceVM;
 
-			// a is always null here, so the hide action is always created.
-			Action a = null;
-			if (a == null)
-				a = new Action (() =>
-					{
-						// Hiding goes through Visible so the entry also leaves the source's
-						// visible list.
-						this.Visible = false;
-					});
 			// No can-execute delegate is given, so the hide command is passed null for it.
-			this.HideCommand = new DelegateCommand (a, null);
+			this.HideCommand = new DelegateCommand (() =>
+				{
+					// Hiding goes through Visible so the entry also leaves the source's
+					// visible list.
+					this.Visible = false;
+				}, null);
 		}
 
 		#region -- [interface impl] INotifyProeprtyChanged --
