@@ -11,7 +11,7 @@ namespace Converters
     /// </summary>
     internal partial class GroupVisibilityWindow : Window
     {
-        UINotificationsSourceViewModel _o_ViewModel;
+        UINotificationsSourceViewModel viewModel;
 
         public GroupVisibilityWindow()
         {
@@ -22,27 +22,26 @@ namespace Converters
 
         public UINotificationsSourceViewModel GetViewModel()
         {
-            return _o_ViewModel;
+            return viewModel;
         }
 
         public void SetViewModel(UINotificationsSourceViewModel value)
         {
-            _o_ViewModel = value;
+            viewModel = value;
             this.DataContext = value;
         }
 
-        private void LicenseControl_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void NotificationControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            var _g_Sender = sender;
             if (e.NewSize.Height != 0)
                 return;
 
-            var _o_SizedItem = this.GetViewModel().Notifications.Where(o => o.Id == (Guid)(_g_Sender as Grid).Tag).FirstOrDefault();
+            var notification = this.GetViewModel().Notifications.Where(o => o.Id == (Guid)(sender as Grid).Tag).FirstOrDefault();
 
-            if (_o_SizedItem == null)
+            if (notification == null)
                 return;
 
-            _o_SizedItem.Visible = false;
+            notification.Visible = false;
         }
     }
 }
