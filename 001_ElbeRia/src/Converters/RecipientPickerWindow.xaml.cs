@@ -16,12 +16,12 @@ namespace Converters
     /// </summary>
     public partial class RecipientPickerWindow : Window
     {
-        UploadItem _o_Item;
+        UploadItem _uploadItem;
 
-        public RecipientPickerWindow(UploadItem _o_UploadItem)
+        public RecipientPickerWindow(UploadItem uploadItem)
         {
             InitializeComponent();
-            _o_Item = _o_UploadItem;
+            _uploadItem = uploadItem;
 
             this.DataContext = Singletons.Instance<FBContactsProvider>();
             ContactsListBox.ItemsSource = Singletons.Instance<FBContactsProvider>().SearchContacts;
@@ -67,56 +67,56 @@ namespace Converters
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
 
-            _b_internalOp = true;
+            _isInitializing = true;
 
             for (int i = 0; i < ContactsListBox.Items.Count; i++)
             {
-                var _o_ContainerItem = ContactsListBox.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+                var container = ContactsListBox.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
 
-                var _o_Chk = FindVisualChild<CheckBox>(_o_ContainerItem);
+                var checkBox = FindVisualChild<CheckBox>(container);
 
-                var _o_Contact = _o_Chk.Tag as FBContact;
+                var contact = checkBox.Tag as FBContact;
 
-                _o_Chk.IsChecked = _o_Item.Recipients.Any(o => o.ToLower().Equals(_o_Contact.Email.ToLower()));
+                checkBox.IsChecked = _uploadItem.Recipients.Any(o => o.ToLower().Equals(contact.Email.ToLower()));
 
 
 
             }
 
-            _b_internalOp = false;
+            _isInitializing = false;
         }
 
-        bool _b_internalOp;
+        bool _isInitializing;
 
         private void Recipient_Checked(object sender, RoutedEventArgs e)
         {
-            if (_b_internalOp)
+            if (_isInitializing)
                 return;
 
-            var _o_Control = (sender as CheckBox);
-            var _o_Contact = _o_Control.Tag as FBContact;
+            var checkBox = (sender as CheckBox);
+            var contact = checkBox.Tag as FBContact;
 
-            if (_o_Item.Recipients.Count(o => o.ToLower().Equals(_o_Contact.Email.ToLower())) == 0)
+            if (_uploadItem.Recipients.Count(o => o.ToLower().Equals(contact.Email.ToLower())) == 0)
             {
-                _o_Item.Recipients.Add(_o_Contact.Email);
-                _o_Item.NotifyPropertyChanged("Recipients");
+                _uploadItem.Recipients.Add(contact.Email);
+                _uploadItem.NotifyPropertyChanged("Recipients");
             }
         }
 
         private void Recipient_UnChecked(object sender, RoutedEventArgs e)
         {
 
-            if (_b_internalOp)
+            if (_isInitializing)
                 return;
 
 
-            var _o_Control = (sender as CheckBox);
-            var _o_Contact = _o_Control.Tag as FBContact;
+            var checkBox = (sender as CheckBox);
+            var contact = checkBox.Tag as FBContact;
 
-            if(_o_Item.Recipients.Count(o => o.ToLower().Equals(_o_Contact.Email.ToLower())) > 0)
+            if(_uploadItem.Recipients.Count(o => o.ToLower().Equals(contact.Email.ToLower())) > 0)
             {
-                _o_Item.Recipients.Remove(_o_Item.Recipients.First(o => o.ToLower().Equals(_o_Contact.Email.ToLower())));
-                _o_Item.NotifyPropertyChanged("Recipients");
+                _uploadItem.Recipients.Remove(_uploadItem.Recipients.First(o => o.ToLower().Equals(contact.Email.ToLower())));
+                _uploadItem.NotifyPropertyChanged("Recipients");
             }
             
         }
@@ -124,28 +124,28 @@ namespace Converters
         private void lstContacts_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
 
-            var _o_List = sender as ListBox;
+            var list = sender as ListBox;
 
-            if (_o_List.SelectedItem == null)
+            if (list.SelectedItem == null)
                 return;
 
-            var _o_Contact = (FBContact)_o_List.SelectedItem;
+            var contact = (FBContact)list.SelectedItem;
 
-            var _o_ContainerItem = _o_List.ItemContainerGenerator.ContainerFromIndex(_o_List.SelectedIndex) as ListBoxItem;
+            var container = list.ItemContainerGenerator.ContainerFromIndex(list.SelectedIndex) as ListBoxItem;
 
-            var _o_Chk = FindVisualChild<CheckBox>(_o_ContainerItem);
+            var checkBox = FindVisualChild<CheckBox>(container);
 
-            _o_Chk.IsChecked = !_o_Chk.IsChecked;
+            checkBox.IsChecked = !checkBox.IsChecked;
         }
 
         private void New_Click(object sender, RoutedEventArgs e)
         {
-            var _o_Window = new ContactWindow(new FBContact())
+            var window = new ContactWindow(new FBContact())
             {
                 WindowStartupLocation = WindowStartupLocation.CenterScreen
             };
 
-            _o_Window.ShowDialog();
+            window.ShowDialog();
             Singletons.Instance<FBContactsProvider>().FilterContacts();
         }
     }
