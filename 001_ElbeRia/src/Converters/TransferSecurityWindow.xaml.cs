@@ -18,21 +18,21 @@ namespace Converters
         {
             InitializeComponent();
 
-            var _o_Settings = Singletons.Instance<FBSettings>();
-            UseHTTPS = _o_Settings.FileTransferHttps;
-            HttpsSecurity = _o_Settings.HttpsSecurityProtocol;
-            SendExpect100Continue = _o_Settings.SendExpect100Continue;
+            var settings = Singletons.Instance<FBSettings>();
+            UseHTTPS = settings.FileTransferHttps;
+            HttpsSecurity = settings.HttpsSecurityProtocol;
+            SendExpect100Continue = settings.SendExpect100Continue;
 
             this.DataContext = this;
         }
 
-        public TransferSecurityWindow(FBSettings _m_Settings)
+        public TransferSecurityWindow(FBSettings settings)
         {
             InitializeComponent();
 
-            UseHTTPS = _m_Settings.FileTransferHttps;
-            HttpsSecurity = _m_Settings.HttpsSecurityProtocol;
-            SendExpect100Continue = _m_Settings.SendExpect100Continue;
+            UseHTTPS = settings.FileTransferHttps;
+            HttpsSecurity = settings.HttpsSecurityProtocol;
+            SendExpect100Continue = settings.SendExpect100Continue;
 
             this.DataContext = this;
         }
@@ -80,7 +80,7 @@ namespace Converters
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
             // The test takes the values shown in the window, saved or not.
-            var _o_Option = new ConnectionTester.ConnectionTestOption()
+            var option = new ConnectionTester.ConnectionTestOption()
             {
                 UseHTTPS = this.UseHTTPS,
                 HttpsSecurity = this.HttpsSecurity,
@@ -88,7 +88,7 @@ namespace Converters
                 SendExpect100Continue = this.SendExpect100Continue
             };
 
-            new System.Threading.Thread(() => CheckTransferSecurity(_o_Option)).Start();
+            new System.Threading.Thread(() => CheckTransferSecurity(option)).Start();
             this.IsEnabled = false;
         }
 
@@ -114,19 +114,19 @@ namespace Converters
 
 
 
-        private void CheckTransferSecurity(ConnectionTester.ConnectionTestOption _o_Option)
+        private void CheckTransferSecurity(ConnectionTester.ConnectionTestOption option)
         {
 
 
-            var _b_Result = ConnectionTester.Instance().TestConnection(_o_Option);
+            var success = ConnectionTester.Instance().TestConnection(option);
 
             this.Dispatcher.Invoke(new Action(() =>
             {
                 this.IsEnabled = true;
-                MessageBox.Show(this, (_b_Result
+                MessageBox.Show(this, (success
                             ? "Transfer configuration is ok."
                             : "Transfer configuration is not ok!\nCheck server configuration, you must accept https connections."
-                    ), "Transfer Configuration Test", MessageBoxButton.OK, _b_Result ? MessageBoxImage.Information : MessageBoxImage.Warning);
+                    ), "Transfer Configuration Test", MessageBoxButton.OK, success ? MessageBoxImage.Information : MessageBoxImage.Warning);
             }));
         }
 
@@ -136,15 +136,15 @@ namespace Converters
         {
 
 
-            var _o_Option = ConnectionTester.Instance().GetWorkingOption();
+            var option = ConnectionTester.Instance().GetWorkingOption();
 
-            var _b_Result = _o_Option != null;
+            var success = option != null;
 
-            var _s_Text = _b_Result
+            var text = success
                 ? "ElbeRia can transfer files with these security settings!\n"
-                    + "HTTPS: " + (_o_Option.UseHTTPS ? "yes" : "no")
-                    + "\nSecurity protocol: " + (_o_Option.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "TLS 1.2")
-                    + "\nSend Expect 100-Continue: " + (_o_Option.SendExpect100Continue ? "yes" : "no")
+                    + "HTTPS: " + (option.UseHTTPS ? "yes" : "no")
+                    + "\nSecurity protocol: " + (option.HttpsSecurity == SecurityProtocolType.Tls ? "TLS" : "TLS 1.2")
+                    + "\nSend Expect 100-Continue: " + (option.SendExpect100Continue ? "yes" : "no")
                     + "\n\nDo you want to apply these settings as current settings?"
                 : "ElbeRia cannot transfer files with these security settings!\nDo you want to apply these settings as current settings?";
 
@@ -153,13 +153,13 @@ namespace Converters
 
                 this.IsEnabled = true;
 
-                var _r_Result = MessageBox.Show(this, _s_Text, string.Empty, _b_Result ? MessageBoxButton.YesNo :  MessageBoxButton.OK, _b_Result ? MessageBoxImage.Question : MessageBoxImage.Warning);
+                var answer = MessageBox.Show(this, text, string.Empty, success ? MessageBoxButton.YesNo :  MessageBoxButton.OK, success ? MessageBoxImage.Question : MessageBoxImage.Warning);
 
-                if(_r_Result == MessageBoxResult.Yes)
+                if(answer == MessageBoxResult.Yes)
                 {
-                    SendExpect100Continue = _o_Option.SendExpect100Continue;
-                    HttpsSecurity = _o_Option.HttpsSecurity;
-                    UseHTTPS = _o_Option.UseHTTPS;
+                    SendExpect100Continue = option.SendExpect100Continue;
+                    HttpsSecurity = option.HttpsSecurity;
+                    UseHTTPS = option.UseHTTPS;
                 }
 
             }));
