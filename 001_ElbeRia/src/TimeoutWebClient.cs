@@ -62,10 +62,10 @@ internal sealed class TimeoutWebClient : WebClient
                     return WebRequest.GetSystemWebProxy();
                 case FBSettings.ProxyUsage.CustomProxy:
 
-                    Uri prxuri = null;
+                    Uri proxyUri = null;
                     try
                     {
-                        prxuri = new Uri(proxyUrl);
+                        proxyUri = new Uri(proxyUrl);
                     }
                     catch
                     {
@@ -73,7 +73,7 @@ internal sealed class TimeoutWebClient : WebClient
                     }
 
                     // A blank password becomes an empty string.
-                    return new WebProxy(prxuri)
+                    return new WebProxy(proxyUri)
                     {
                         Credentials = new NetworkCredential(String.IsNullOrWhiteSpace(proxyUsername) ? "null" : proxyUsername, 
                                                             String.IsNullOrWhiteSpace(proxyPassword) ? String.Empty : proxyPassword)

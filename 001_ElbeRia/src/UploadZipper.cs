@@ -40,8 +40,8 @@ public sealed class UploadZipper
                     foreach (var file in item.FilesToUpload.OrderBy(a => a.LocalFileName))
                     {
                         var originalName = Path.GetFileName(file.LocalFileName);
-                        var localNOE = Path.GetFileNameWithoutExtension(file.LocalFileName);
-                        var localEXT = Path.GetExtension(file.LocalFileName);
+                        var nameWithoutExtension = Path.GetFileNameWithoutExtension(file.LocalFileName);
+                        var extension = Path.GetExtension(file.LocalFileName);
 
                         var entryIndex = 0;
 
@@ -57,7 +57,7 @@ public sealed class UploadZipper
                         else
                             fileNames.Add(originalName, 0);
 
-                        var entryName = localNOE + (entryIndex == 0 ? String.Empty : String.Concat("(", entryIndex, ")")) + localEXT;
+                        var entryName = nameWithoutExtension + (entryIndex == 0 ? String.Empty : String.Concat("(", entryIndex, ")")) + extension;
 
                         // Files with a non-empty FolderName go under "Files/", the rest at the
                         // root. The counter is shared by both groups.

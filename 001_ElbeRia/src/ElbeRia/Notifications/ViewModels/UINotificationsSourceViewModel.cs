@@ -33,10 +33,10 @@ namespace ElbeRia.Notifications.ViewModels
 		{
 			// Returns null for an unknown kind, so the Title assignment below would then throw
 			// NullReferenceException.
-			var iuin = this.MakeNotification (notificationKind);
-			iuin.Title = title;
-			iuin.Message = message;
-			return iuin;
+			var notification = this.MakeNotification (notificationKind);
+			notification.Title = title;
+			notification.Message = message;
+			return notification;
 		}
 
 		/// <summary>
@@ -45,14 +45,14 @@ namespace ElbeRia.Notifications.ViewModels
 		/// <param name="notificationKind">notification kind</param>
 		public IUINotification MakeNotification (UINotificationKind notificationKind)
 		{
-			UINotificationViewModel uinvm = null;
+			UINotificationViewModel viewModel = null;
 
 			// Every created notification gets the shared helper image; a new view model is never
 			// added to Notifications here, it only appears once Visible becomes true.
 			switch (notificationKind)
 			{
 				case UINotificationKind.CommonNotification:
-					uinvm = new UINotificationViewModel (
+					viewModel = new UINotificationViewModel (
 						new UINotification ()
 						{
 							ImageUrl = NotificationsHelper.NotificationImageUri
@@ -63,7 +63,7 @@ namespace ElbeRia.Notifications.ViewModels
 				case UINotificationKind.ProgressNotification:
 					// The progress view model wraps a UIProgressNotification, so callers may cast
 					// the result to the progress interface only for this kind.
-					uinvm = new UIProgressNotificationViewModel (
+					viewModel = new UIProgressNotificationViewModel (
 						new UIProgressNotification ()
 						{
 							ImageUrl = NotificationsHelper.NotificationImageUri
@@ -76,7 +76,7 @@ namespace ElbeRia.Notifications.ViewModels
 					return null;
 			}
 
-			return uinvm;
+			return viewModel;
 		}
 
 		/// <summary>
@@ -88,12 +88,12 @@ namespace ElbeRia.Notifications.ViewModels
 		{
 			// Same as the parameterless overload but keeps the caller's id, so a notification can
 			// be recreated under a known Guid.
-			UINotificationViewModel uinvm = null;
+			UINotificationViewModel viewModel = null;
 
 			switch (notificationKind)
 			{
 				case UINotificationKind.CommonNotification:
-					uinvm = new UINotificationViewModel (
+					viewModel = new UINotificationViewModel (
 						new UINotification (id)
 						{
 							ImageUrl = NotificationsHelper.NotificationImageUri
@@ -102,7 +102,7 @@ namespace ElbeRia.Notifications.ViewModels
 					break;
 
 				case UINotificationKind.ProgressNotification:
-					uinvm = new UIProgressNotificationViewModel (
+					viewModel = new UIProgressNotificationViewModel (
 						new UIProgressNotification (id)
 						{
 							ImageUrl = NotificationsHelper.NotificationImageUri
@@ -114,7 +114,7 @@ namespace ElbeRia.Notifications.ViewModels
 					return null;
 			}
 
-			return uinvm;
+			return viewModel;
 		}
 
 		/// <summary>
@@ -127,10 +127,10 @@ namespace ElbeRia.Notifications.ViewModels
 		public IUINotification MakeNotification (Guid id, string title, string message, UINotificationKind notificationKind)
 		{
 			// Null for an unknown kind here also makes the next line throw.
-			var iuin = this.MakeNotification (id, notificationKind);
-			iuin.Title = title;
-			iuin.Message = message;
-			return iuin;
+			var notification = this.MakeNotification (id, notificationKind);
+			notification.Title = title;
+			notification.Message = message;
+			return notification;
 		}
 
 		#endregion
