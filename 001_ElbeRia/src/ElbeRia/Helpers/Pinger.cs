@@ -13,7 +13,7 @@ namespace ElbeRia.Helpers
         /// Pause between checks in milliseconds, separate from the 2000 passed to
         /// WebClientWithTimeout.
         /// </summary>
-        const int TimeoutMS = 3000;
+        const int CheckIntervalMS = 3000;
         /// <summary>
         /// 20000 ms = 20 s outage before LostConnection is raised. If the link returns sooner, the
         /// notify thread is aborted and nothing is raised.
@@ -88,7 +88,7 @@ namespace ElbeRia.Helpers
                     Thread.BeginCriticalRegion();
                     CheckConnection();
                     Thread.EndCriticalRegion();
-                    Thread.Sleep(TimeoutMS);
+                    Thread.Sleep(CheckIntervalMS);
 
                 }
             }
