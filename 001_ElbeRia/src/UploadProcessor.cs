@@ -63,7 +63,7 @@ public sealed partial class UploadProcessor : IUploadItemReceiver
 
                 // True only when every checked address failed. The notice then says no mail was
                 // sent instead of listing the addresses.
-                var completed = errorResults.Count == result.Count;
+                var allFailed = errorResults.Count == result.Count;
 
                 if (errorResults.Count > 0)
                 {
@@ -71,7 +71,7 @@ public sealed partial class UploadProcessor : IUploadItemReceiver
 
                     var body = ResFileContentStatusNotify;
 
-                    body += completed ? ResMessageNoEmailSent : string.Format(ResMessageEmailSentTo, emails);
+                    body += allFailed ? ResMessageNoEmailSent : string.Format(ResMessageEmailSentTo, emails);
                     body += ResFileContentStatusNotifyEnd;
 
                     NotificationsHelper.Instance.MakeSimpleNotification(ResTitleStatusNotify, body);

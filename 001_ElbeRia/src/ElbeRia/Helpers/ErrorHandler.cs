@@ -40,10 +40,10 @@ namespace ElbeRia.Helpers
         }
 
         /// <summary>
-        /// silent skips the message box. noMessage skips the bug report queue. The error is always
+        /// silent skips the message box. noBugReport skips the bug report queue. The error is always
         /// passed to the log.
         /// </summary>
-        public static void WriteError(Exception ex, bool silent = false, bool noMessage = false)
+        public static void WriteError(Exception ex, bool silent = false, bool noBugReport = false)
         {
             string message = GetExceptionMessage(ex);
 
@@ -58,7 +58,7 @@ namespace ElbeRia.Helpers
                 Logger.LogError(message);
             }
             catch { }
-            if (!noMessage)
+            if (!noBugReport)
                 BugQueue.Instance.EnqueueException(ex);
         }
 
