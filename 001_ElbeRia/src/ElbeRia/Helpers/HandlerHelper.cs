@@ -66,8 +66,7 @@ namespace ElbeRia.Helpers
                     Uri.EscapeDataString(Singletons.Instance<FBSettings>().CompanyUrl),
                     settings.NotifyAboutDownloads);
 
-            var shortened = ShortenUrl(new Uri(requestFilesUrl));
-            return shortened;
+            return ShortenUrl(new Uri(requestFilesUrl));
         }
 
         public static HttpUploadResponse GetUploadFileName(UploadItem uploadItem)

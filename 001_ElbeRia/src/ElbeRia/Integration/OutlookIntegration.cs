@@ -136,8 +136,7 @@ namespace ElbeRia.Integration
 				// Only the first requestFrom entry is used; an empty list throws and the method
 				// returns null. A failed shortening also returns null, through the
 				// NullReferenceException.
-				var uploadItemUrl = HandlerHelper.GetRequestFilesUploadUrl(message, requestFrom[0], sender);
-				return uploadItemUrl.AbsoluteUri;
+				return HandlerHelper.GetRequestFilesUploadUrl(message, requestFrom[0], sender).AbsoluteUri;
 			}
 			catch (Exception ex)
 			{
