@@ -170,16 +170,16 @@ namespace ElbeRia.Stubs
             int q = target.IndexOf('?');
             string path = (q < 0 ? target : target.Substring(0, q)).TrimStart('/');
             var query = ParseQuery(q < 0 ? "" : target.Substring(q + 1));
-            string Q(string key) { string v; return query.TryGetValue(key, out v) ? v : null; }
+            string Param(string key) { string v; return query.TryGetValue(key, out v) ? v : null; }
 
             if (path.Equals("status.php", StringComparison.OrdinalIgnoreCase))
                 return Response.Text("OK");
 
             if (path.Equals("genuploadlink.php", StringComparison.OrdinalIgnoreCase))
             {
-                if (string.IsNullOrEmpty(Q("filename")))
+                if (string.IsNullOrEmpty(Param("filename")))
                     return Response.Json(400, UploadJson("filename missing", null));
-                var file = new StoredFile(Guid.NewGuid().ToString("N"), Q("filename"));
+                var file = new StoredFile(Guid.NewGuid().ToString("N"), Param("filename"));
                 lock (sync)
                     files.Add(file.FileId, file);
                 return Response.Json(200, UploadJson(null, file));
@@ -192,19 +192,19 @@ namespace ElbeRia.Stubs
                 StoredFile file;
                 lock (sync)
                 {
-                    file = GetFile(Q("fileid"));
-                    if (file == null && string.IsNullOrEmpty(Q("fileid")) && !string.IsNullOrEmpty(Q("filename")))
+                    file = GetFile(Param("fileid"));
+                    if (file == null && string.IsNullOrEmpty(Param("fileid")) && !string.IsNullOrEmpty(Param("filename")))
                     {
-                        file = new StoredFile(Guid.NewGuid().ToString("N"), Q("filename"));
+                        file = new StoredFile(Guid.NewGuid().ToString("N"), Param("filename"));
                         files.Add(file.FileId, file);
                     }
                 }
                 if (file == null)
                     return Response.Json(404, UploadJson("unknown fileid", null));
                 long pos, total;
-                if (!long.TryParse(Q("uploadPos") ?? "0", out pos))
+                if (!long.TryParse(Param("uploadPos") ?? "0", out pos))
                     return Response.Json(400, UploadJson("bad uploadPos", file));
-                string error = file.Write(pos, body, long.TryParse(Q("totalLength"), out total) ? total : (long?)null);
+                string error = file.Write(pos, body, long.TryParse(Param("totalLength"), out total) ? total : (long?)null);
                 return Response.Json(error == null ? 200 : 400, UploadJson(error, file));
             }
 
@@ -215,7 +215,7 @@ namespace ElbeRia.Stubs
                 if (id.Length == 0)
                 {
                     Uri url;
-                    if (!Uri.TryCreate(Q("url") ?? "", UriKind.Absolute, out url))
+                    if (!Uri.TryCreate(Param("url") ?? "", UriKind.Absolute, out url))
                         return Response.Text("url missing or not absolute", 400);
                     lock (sync)
                     {
@@ -232,7 +232,7 @@ namespace ElbeRia.Stubs
 
             if (path.Equals("getFile.php", StringComparison.OrdinalIgnoreCase))
             {
-                var file = GetFile(Q("uploadId"));
+                var file = GetFile(Param("uploadId"));
                 if (file == null)
                     return Response.Text("no such upload", 404);
                 var r = new Response(200, "application/zip", file.Data);
@@ -242,11 +242,11 @@ namespace ElbeRia.Stubs
 
             if (path.Equals("request", StringComparison.OrdinalIgnoreCase) || path.Equals("request/", StringComparison.OrdinalIgnoreCase))
             {
-                string E(string key) { return (Q(key) ?? "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;"); }
-                var html = "<html><head><title>" + E("subject") + "</title></head><body><h1>" + E("subject") + "</h1>"
-                    + "<p>Files requested by <span id=\"requestby\">" + E("requestby") + "</span>"
-                    + " from <span id=\"requestto\">" + E("requestto") + "</span>.</p>"
-                    + "<form method=\"post\" action=\"" + E("redirecturl") + "\"><input type=\"hidden\" name=\"id\" value=\"" + E("id") + "\"/>"
+                string EscapedParam(string key) { return (Param(key) ?? "").Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;"); }
+                var html = "<html><head><title>" + EscapedParam("subject") + "</title></head><body><h1>" + EscapedParam("subject") + "</h1>"
+                    + "<p>Files requested by <span id=\"requestby\">" + EscapedParam("requestby") + "</span>"
+                    + " from <span id=\"requestto\">" + EscapedParam("requestto") + "</span>.</p>"
+                    + "<form method=\"post\" action=\"" + EscapedParam("redirecturl") + "\"><input type=\"hidden\" name=\"id\" value=\"" + EscapedParam("id") + "\"/>"
                     + "<input type=\"file\" name=\"file\"/><input type=\"submit\" value=\"Upload\"/></form></body></html>";
                 return new Response(200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(html));
             }
