@@ -387,8 +387,6 @@ namespace ElbeRia.OutlookAddin
         /// </summary>
         private OutlookApplication outlookApplication;
 
-        private object trigger;
-
         private string outlookIntegrationPipeName = StringLookup.cv(783321806);
 
         private string attachOption = StringLookup.cv(783321739);
