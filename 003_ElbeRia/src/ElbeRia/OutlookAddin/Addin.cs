@@ -108,7 +108,6 @@ namespace ElbeRia.OutlookAddin
         /// </summary>
         public void Settings_OnAction(IRibbonControl control)
         {
-            bool old = true;
             try
             {
                 Logger.Instance.Log("Open Settings Form from Outlook");
@@ -116,7 +115,7 @@ namespace ElbeRia.OutlookAddin
                 if (control.Context is Inspector)
                 {
                     bool? result = settingsForm.ShowDialog();
-                    if (result == old)
+                    if (result == true)
                     {
                         Ribbon.Invalidate();
                     }
