@@ -517,7 +517,7 @@ namespace ElbeRia.OutlookAddin
                 MailItem mail = item as MailItem;
                 
                 // check if we are in Request Files mode
-                Inspector inspector = mail.GetInspector as Inspector;
+                Inspector inspector = mail.GetInspector;
                 // Request Files runs before attachment handling. If it fails or the user backs
                 // out, the send is cancelled before any attachment is touched.
                 if (inspector != null)
@@ -1104,7 +1104,7 @@ namespace ElbeRia.OutlookAddin
             // One entry per attachment with a file name, all preselected. Attachments with an
             // original path are marked IsBigFile and sized from that file. If it cannot be read,
             // the attachment size is kept.
-            Inspector inspector = item.GetInspector as Inspector;
+            Inspector inspector = item.GetInspector;
             InspectorWrapper wrappedObject = SharedOutlookAddin.Instance.WrappedObjects[inspector] as InspectorWrapper;
             List<AttachInfo> list = new List<AttachInfo>();
             if (item.BodyFormat == OlBodyFormat.olFormatHTML && !string.IsNullOrEmpty(item.HTMLBody))
