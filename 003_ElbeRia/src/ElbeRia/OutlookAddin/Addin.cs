@@ -1018,7 +1018,7 @@ namespace ElbeRia.OutlookAddin
                                    };
         }
 
-        private ChannelFactory<IOutlookIntegration> instance;
+        private ChannelFactory<IOutlookIntegration> channelFactory;
         private IOutlookIntegration proxy;
 
         /// <summary>
@@ -1028,13 +1028,13 @@ namespace ElbeRia.OutlookAddin
         {
             // The factory is built on demand. CloseCommunicationProxy clears it, so each request
             // builds a new one.
-            if (instance == null)
+            if (channelFactory == null)
             {
-                instance = new ChannelFactory<IOutlookIntegration>(GetCommunicationBinding(), new EndpointAddress(outlookIntegrationPipeName));
+                channelFactory = new ChannelFactory<IOutlookIntegration>(GetCommunicationBinding(), new EndpointAddress(outlookIntegrationPipeName));
                 proxy = null;
             }
 
-            CheckChanel();
+            EnsureChannel();
 
             // Up to three CheckConnection attempts. A faulted channel gets a fresh factory, and
             // other errors only a fresh channel. The proxy is returned even after three failures,
@@ -1048,15 +1048,15 @@ namespace ElbeRia.OutlookAddin
                 catch (CommunicationObjectFaultedException e)
                 {
                     ErrorHandler.HandleException(e);
-                    instance = new ChannelFactory<IOutlookIntegration>(GetCommunicationBinding(), new EndpointAddress(outlookIntegrationPipeName));
+                    channelFactory = new ChannelFactory<IOutlookIntegration>(GetCommunicationBinding(), new EndpointAddress(outlookIntegrationPipeName));
                     proxy = null;
-                    CheckChanel();
+                    EnsureChannel();
                     continue;
                 }
                 catch (Exception ex)
                 {
                     ErrorHandler.HandleException(ex);
-                    CheckChanel();
+                    EnsureChannel();
                     continue;
                 }
                 break;
@@ -1072,26 +1072,26 @@ namespace ElbeRia.OutlookAddin
         private void CloseCommunicationProxy()
         {
             proxy = null;
-            if (instance != null)
+            if (channelFactory != null)
             {
-                if (instance.State == CommunicationState.Opened || instance.State == CommunicationState.Opening)
+                if (channelFactory.State == CommunicationState.Opened || channelFactory.State == CommunicationState.Opening)
                 {
-                    instance.Close();
+                    channelFactory.Close();
                 }
             }
 
-            instance = null;
+            channelFactory = null;
         }
 
         /// <summary>
         /// Создает канал
         /// </summary>
-        private void CheckChanel()
+        private void EnsureChannel()
         {
             // A new channel is made when none exists or the factory is not open.
-            if (proxy == null || instance.State != CommunicationState.Opened)
+            if (proxy == null || channelFactory.State != CommunicationState.Opened)
             {
-                proxy = instance.CreateChannel();
+                proxy = channelFactory.CreateChannel();
             }
         }
 
