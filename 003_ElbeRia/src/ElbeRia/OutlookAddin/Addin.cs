@@ -978,20 +978,20 @@ namespace ElbeRia.OutlookAddin
             }
             if (string.IsNullOrWhiteSpace(senderEmailAddress))
             {
-                string value = @"exch:/cn\=|ex:/cn\=|sip:";
-                string data = null;
-                if (firstName != null && firstName.StartsWith(value, StringComparison.InvariantCultureIgnoreCase))
+                string exchangeAddressPrefixes = @"exch:/cn\=|ex:/cn\=|sip:";
+                string addressText = null;
+                if (firstName != null && firstName.StartsWith(exchangeAddressPrefixes, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    data = new Regex(@"\b\w+\b", RegexOptions.IgnoreCase).Replace(firstName, string.Empty);
+                    addressText = new Regex(@"\b\w+\b", RegexOptions.IgnoreCase).Replace(firstName, string.Empty);
                 }
-                if (lastName != null && lastName.StartsWith(value, StringComparison.InvariantCultureIgnoreCase))
+                if (lastName != null && lastName.StartsWith(exchangeAddressPrefixes, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    data = new Regex(@"\b\w+\b", RegexOptions.IgnoreCase).Replace(lastName, string.Empty);
+                    addressText = new Regex(@"\b\w+\b", RegexOptions.IgnoreCase).Replace(lastName, string.Empty);
                 }
                 System.Net.Mail.MailAddress mailAddress = null;
                 try
                 {
-                    mailAddress = new System.Net.Mail.MailAddress(data);
+                    mailAddress = new System.Net.Mail.MailAddress(addressText);
                 }
                 catch
                 {
@@ -1173,22 +1173,22 @@ namespace ElbeRia.OutlookAddin
         /// Non-Exchange senders return SenderEmailAddress unchanged. For "EX" senders a failed
         /// lookup returns null so the caller moves on to the next source.
         /// </summary>
-        private string GetDeliveryTransportAddress(MailItem sourceMailItem, ref string name, ref string email)
+        private string GetDeliveryTransportAddress(MailItem sourceMailItem, ref string firstName, ref string lastName)
         {
             if (sourceMailItem == null)
             {
                 return null;
             }
             // The sender's entry id, a binary property, read as the hex text GetAddressEntryFromID takes.
-            string str = "http://schemas.microsoft.com/mapi/proptag/0x0C190102";
+            string senderEntryIdProperty = "http://schemas.microsoft.com/mapi/proptag/0x0C190102";
             if (sourceMailItem.SenderEmailType == "EX")
             {
                 AddressEntry addressEntryFromID = null;
                 try
                 {
-                    dynamic propertyValue = sourceMailItem.PropertyAccessor.GetProperty(str);
-                    string str3 = sourceMailItem.PropertyAccessor.BinaryToString(propertyValue);
-                    addressEntryFromID = outlookApplication.Session.GetAddressEntryFromID(str3);
+                    dynamic propertyValue = sourceMailItem.PropertyAccessor.GetProperty(senderEntryIdProperty);
+                    string senderEntryId = sourceMailItem.PropertyAccessor.BinaryToString(propertyValue);
+                    addressEntryFromID = outlookApplication.Session.GetAddressEntryFromID(senderEntryId);
                 }
                 catch (Exception ex)
                 {
@@ -1196,7 +1196,7 @@ namespace ElbeRia.OutlookAddin
                 }
                 if (addressEntryFromID != null)
                 {
-                    return this.GetExchangeUser(addressEntryFromID, ref name, ref email);
+                    return this.GetExchangeUser(addressEntryFromID, ref firstName, ref lastName);
                 }
                 return null;
             }
@@ -1215,7 +1215,7 @@ namespace ElbeRia.OutlookAddin
             }
             try
             {
-                string str = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
+                string smtpAddressProperty = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
                 if ((addrEntry.AddressEntryUserType == OlAddressEntryUserType.olExchangeUserAddressEntry) || (addrEntry.AddressEntryUserType == OlAddressEntryUserType.olExchangeRemoteUserAddressEntry))
                 {
                     ExchangeUser exchangeUser = addrEntry.GetExchangeUser();
@@ -1226,7 +1226,7 @@ namespace ElbeRia.OutlookAddin
                         return exchangeUser.PrimarySmtpAddress;
                     }
                 }
-                return (addrEntry.PropertyAccessor.GetProperty(str) as string);
+                return (addrEntry.PropertyAccessor.GetProperty(smtpAddressProperty) as string);
             }
             catch (COMException exception)
             {
@@ -1239,9 +1239,9 @@ namespace ElbeRia.OutlookAddin
                 ErrorHandler.HandleException(exception);
                 return null;
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                ErrorHandler.HandleException(exception2);
+                ErrorHandler.HandleException(ex);
                 return null;
             }
         }
@@ -1252,7 +1252,7 @@ namespace ElbeRia.OutlookAddin
         /// </summary>
         private string GetSenderAddress(MailItem item, ref string firstName, ref string lastName)
         {
-            string str2 = null;
+            string address = null;
             try
             {
                 if (!String.IsNullOrEmpty(item.SenderEmailType))
@@ -1263,13 +1263,13 @@ namespace ElbeRia.OutlookAddin
                         if (recipient.Resolve())
                         {
                             var entryId = recipient.EntryID;
-                            str2 = GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(entryId), ref firstName, ref lastName);
+                            address = GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(entryId), ref firstName, ref lastName);
                         }
                     }
                     else
                     {
                         // Should be formatted like "SMTP:name@domain.com"
-                        str2 = item.SenderEmailAddress.Replace("SMTP:", string.Empty);
+                        address = item.SenderEmailAddress.Replace("SMTP:", string.Empty);
                     }
                 }
             }
@@ -1277,7 +1277,7 @@ namespace ElbeRia.OutlookAddin
             {
                 ErrorHandler.HandleException(ex);
             }
-            return str2;
+            return address;
         }
 
         private static string GetExchangeUserSmtpAddress(AddressEntry addrEntry, ref string firstName, ref string lastName)
