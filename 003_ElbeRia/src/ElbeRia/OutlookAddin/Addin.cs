@@ -580,7 +580,7 @@ namespace ElbeRia.OutlookAddin
                 {
                     // Threshold in bytes. An AttachMinimalSize of 10 gives 10 * 1024 * 1024 =
                     // 10,485,760.
-                    long bytesInMB = Config.Instance.AttachMinimalSize * 1024 * 1024;
+                    long minimalSizeInBytes = Config.Instance.AttachMinimalSize * 1024 * 1024;
                     
                     long totalSize = 0;
                     // Walks backwards so RemoveAt(i) only shifts entries already visited.
@@ -602,7 +602,7 @@ namespace ElbeRia.OutlookAddin
                     {
                         // AboveX uploads only when the selected files together are strictly larger
                         // than the threshold. A total equal to it is sent as ordinary attachments.
-                        bool shouldUpload = attachFilesOption == ElbeRiaProcessOption.Always || totalSize > bytesInMB;
+                        bool shouldUpload = attachFilesOption == ElbeRiaProcessOption.Always || totalSize > minimalSizeInBytes;
                         if (shouldUpload)
                         {
                             try
@@ -785,19 +785,19 @@ namespace ElbeRia.OutlookAddin
                     // real content instead of zero-byte files.
                     if (attachInfoList.Count > 0)
                     {
-                        List<AttachInfo> uploadedAttachInfos = attachInfoList.FindAll(a => a.IsBigFile);
+                        List<AttachInfo> bigFileInfos = attachInfoList.FindAll(a => a.IsBigFile);
                         // All placeholders are removed first, walking backwards for stable
                         // indexes, and the originals are attached afterwards.
                         for (int i = mail.Attachments.Count; i > 0; i--)
                         {
                             Microsoft.Office.Interop.Outlook.Attachment attach = mail.Attachments[i];
-                            if (uploadedAttachInfos.Exists(f => f.FileName == attach.FileName))
+                            if (bigFileInfos.Exists(f => f.FileName == attach.FileName))
                             {
                                 mail.Attachments.Remove(i);
                             }
                         }
 
-                        foreach (AttachInfo info in uploadedAttachInfos)
+                        foreach (AttachInfo info in bigFileInfos)
                         {
                             mail.Attachments.Add(info.FullName);
                         }
@@ -1133,8 +1133,8 @@ namespace ElbeRia.OutlookAddin
                             ErrorHandler.HandleException(ex);
                         }
 
-                        var isUploadedFile = !string.IsNullOrEmpty(originalFilePath);
-                        list.Add(new AttachInfo() { IsFileSelected = true, FileName = attachment.FileName, FileSize = isUploadedFile ? size : attachment.Size, IsBigFile = isUploadedFile, FullName = originalFilePath });
+                        var isBigFile = !string.IsNullOrEmpty(originalFilePath);
+                        list.Add(new AttachInfo() { IsFileSelected = true, FileName = attachment.FileName, FileSize = isBigFile ? size : attachment.Size, IsBigFile = isBigFile, FullName = originalFilePath });
                     }
                 }
             }
@@ -1160,8 +1160,8 @@ namespace ElbeRia.OutlookAddin
                             ErrorHandler.HandleException(ex);
                         }
 
-                        var isUploadedFile = !string.IsNullOrEmpty(originalFilePath);
-                        list.Add(new AttachInfo() { IsFileSelected = true, FileName = attachment.FileName, FileSize = isUploadedFile ? size: attachment.Size, IsBigFile = isUploadedFile, FullName = originalFilePath });
+                        var isBigFile = !string.IsNullOrEmpty(originalFilePath);
+                        list.Add(new AttachInfo() { IsFileSelected = true, FileName = attachment.FileName, FileSize = isBigFile ? size: attachment.Size, IsBigFile = isBigFile, FullName = originalFilePath });
                     }
                 }
             }
