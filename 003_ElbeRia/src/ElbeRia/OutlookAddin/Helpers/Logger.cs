@@ -24,8 +24,7 @@ namespace ElbeRia.OutlookAddin.Helpers
         {
             string localAppData = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             // Gives <LocalApplicationData>\ElbeRia\Logs\Addin.log.
-            string logFolder = Path.Combine(localAppData, __appDataFolderName, @"Logs", __addinLogFileName);
-            return logFolder;
+            return Path.Combine(localAppData, __appDataFolderName, @"Logs", __addinLogFileName);
         }
 
         private Logger()
@@ -87,8 +86,6 @@ namespace ElbeRia.OutlookAddin.Helpers
         {
             try
             {
-                const FileSystemRights dpLogWriter = FileSystemRights.Write;
-
                 string logDir = Path.GetDirectoryName(__logPath);
                 if (!Directory.Exists(logDir))
                 {
@@ -97,7 +94,7 @@ namespace ElbeRia.OutlookAddin.Helpers
 
                 // Append mode allows only write access. FileShare.Read lets other processes read
                 // the log while it is open.
-                using (_logFileStream = new FileStream(__logPath, FileMode.Append, dpLogWriter, FileShare.Read, 1024, FileOptions.WriteThrough))
+                using (_logFileStream = new FileStream(__logPath, FileMode.Append, FileSystemRights.Write, FileShare.Read, 1024, FileOptions.WriteThrough))
                 {
                     LogRecord record = null;
 
