@@ -14,31 +14,31 @@ namespace ElbeRia.OutlookAddin.Helpers
         {
             add
             {
-                LogExceptionDelegate nextHandler;
+                LogExceptionDelegate expectedHandler;
 
-                LogExceptionDelegate logRecordHandler = _logExceptionRecord;
+                LogExceptionDelegate currentHandler = _logExceptionRecord;
                 // Lock-free add. Combine builds a new delegate, and CompareExchange publishes it
                 // only if no other thread changed the field meanwhile. Otherwise it retries with
                 // the fresh value, so concurrent subscriptions are never lost.
                 do
                 {
-                    nextHandler = logRecordHandler;
-                    LogExceptionDelegate nextHandlerCopy = (LogExceptionDelegate)Delegate.Combine(nextHandler, value);
-                    logRecordHandler = Interlocked.CompareExchange(ref _logExceptionRecord, nextHandlerCopy, nextHandler);
-                } while (logRecordHandler != nextHandler);
+                    expectedHandler = currentHandler;
+                    LogExceptionDelegate newHandler = (LogExceptionDelegate)Delegate.Combine(expectedHandler, value);
+                    currentHandler = Interlocked.CompareExchange(ref _logExceptionRecord, newHandler, expectedHandler);
+                } while (currentHandler != expectedHandler);
             }
             remove
             {
-                LogExceptionDelegate nextHandler;
-                LogExceptionDelegate logRecordHandler = _logExceptionRecord;
+                LogExceptionDelegate expectedHandler;
+                LogExceptionDelegate currentHandler = _logExceptionRecord;
                 // Same retry loop as add. Removing a handler that is not subscribed leaves the
                 // list unchanged.
                 do
                 {
-                    nextHandler = logRecordHandler;
-                    LogExceptionDelegate nextHandlerCopy = (LogExceptionDelegate)Delegate.Remove(nextHandler, value);
-                    logRecordHandler = Interlocked.CompareExchange(ref _logExceptionRecord, nextHandlerCopy, nextHandler);
-                } while (logRecordHandler != nextHandler);
+                    expectedHandler = currentHandler;
+                    LogExceptionDelegate newHandler = (LogExceptionDelegate)Delegate.Remove(expectedHandler, value);
+                    currentHandler = Interlocked.CompareExchange(ref _logExceptionRecord, newHandler, expectedHandler);
+                } while (currentHandler != expectedHandler);
             }
         }
 
@@ -54,11 +54,11 @@ namespace ElbeRia.OutlookAddin.Helpers
                 if (ex == null)
                     return;
 
-                string str = ex.ToString();
-                Trace.TraceError(str);
+                string exceptionText = ex.ToString();
+                Trace.TraceError(exceptionText);
                 if (logException && _logExceptionRecord != null)
                 {
-                    string msg = string.Format("Got exception of type {0}: {1}", ex.GetType(), str);
+                    string msg = string.Format("Got exception of type {0}: {1}", ex.GetType(), exceptionText);
                     _logExceptionRecord(msg, isUnhandled);
                 }
             }
