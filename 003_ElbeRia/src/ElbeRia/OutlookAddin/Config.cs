@@ -72,8 +72,8 @@ namespace ElbeRia.OutlookAddin
 					using (var xmlWriter = new XmlTextWriter(stream, Encoding.UTF8))
 					{
 						xmlWriter.Formatting = Formatting.Indented;
-						var x = new XmlSerializer(typeof(Config));
-						x.Serialize(xmlWriter, this);
+						var serializer = new XmlSerializer(typeof(Config));
+						serializer.Serialize(xmlWriter, this);
 						xmlWriter.Flush();
 					}
 				}
