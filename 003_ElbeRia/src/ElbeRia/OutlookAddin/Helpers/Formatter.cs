@@ -15,8 +15,7 @@ namespace ElbeRia.OutlookAddin.Helpers
                 normSize /= 1000;
                 counter++;
             }
-            string formatStr = string.Format("{0:0.##} {1}", normSize, sizeUnits[counter]);
-            return formatStr;
+            return string.Format("{0:0.##} {1}", normSize, sizeUnits[counter]);
         }
         #endregion
     }
