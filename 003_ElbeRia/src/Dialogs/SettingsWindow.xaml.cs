@@ -7,7 +7,7 @@ using ElbeRia.OutlookAddin;
 namespace Dialogs
 {
 	/// <summary>
-	/// Interaction logic for SettingsDlg.xaml
+	/// Interaction logic for SettingsWindow.xaml
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisible(false)]
 	sealed internal partial class SettingsWindow : Window
