@@ -959,12 +959,10 @@ namespace ElbeRia.OutlookAddin
                         // resolved in the directory to fill first and last name.
                         if (!string.IsNullOrEmpty(senderEmailAddress) && (string.IsNullOrEmpty(firstName) || firstName == senderEmailAddress) && item.SendUsingAccount.AccountType == OlAccountType.olExchange)
                         {
-                            var session = outlookApplication.GetNamespace("MAPI");
-                            Recipient recipient = session.CreateRecipient(senderEmailAddress);
+                            Recipient recipient = outlookApplication.GetNamespace("MAPI").CreateRecipient(senderEmailAddress);
                             if (recipient.Resolve())
                             {
-                                var entryId = recipient.EntryID;
-                                GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(entryId), ref firstName, ref lastName);
+                                GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(recipient.EntryID), ref firstName, ref lastName);
                             }
                         }
                     }
@@ -1262,8 +1260,7 @@ namespace ElbeRia.OutlookAddin
                         Recipient recipient = outlookApplication.GetNamespace("MAPI").CreateRecipient(item.SenderEmailAddress);
                         if (recipient.Resolve())
                         {
-                            var entryId = recipient.EntryID;
-                            address = GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(entryId), ref firstName, ref lastName);
+                            address = GetExchangeUserSmtpAddress(outlookApplication.Session.GetAddressEntryFromID(recipient.EntryID), ref firstName, ref lastName);
                         }
                     }
                     else
