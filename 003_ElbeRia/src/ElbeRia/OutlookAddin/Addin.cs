@@ -918,7 +918,7 @@ namespace ElbeRia.OutlookAddin
             List<string> addresses = new List<string>();
             foreach (Recipient recipient in mail.Recipients)
             {
-                string address = GetExchangeUser(recipient.AddressEntry, ref firstName, ref lastName);
+                string address = GetSmtpAddress(recipient.AddressEntry, ref firstName, ref lastName);
                 if (string.IsNullOrEmpty(address))
                 {
                     address = GetExchangeUserSmtpAddress(recipient.AddressEntry, ref firstName, ref lastName);
@@ -1194,7 +1194,7 @@ namespace ElbeRia.OutlookAddin
                 }
                 if (addressEntryFromID != null)
                 {
-                    return this.GetExchangeUser(addressEntryFromID, ref firstName, ref lastName);
+                    return this.GetSmtpAddress(addressEntryFromID, ref firstName, ref lastName);
                 }
                 return null;
             }
@@ -1205,7 +1205,7 @@ namespace ElbeRia.OutlookAddin
         /// Exchange users give their primary SMTP address and fill the names. Other entries return
         /// a MAPI property read, which may be null.
         /// </summary>
-        private string GetExchangeUser(AddressEntry addrEntry, ref string firstName, ref string lastName)
+        private string GetSmtpAddress(AddressEntry addrEntry, ref string firstName, ref string lastName)
         {
             if (addrEntry == null)
             {
