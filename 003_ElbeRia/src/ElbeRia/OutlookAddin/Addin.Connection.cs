@@ -15,7 +15,7 @@ namespace ElbeRia.OutlookAddin
 
         /// <summary>
         /// Outlook hands over its application: errors go to the log, sent mails pass through
-        /// mySendItemEvent, and every new compose window gets an InspectorWrapper.
+        /// Application_ItemSend, and every new compose window gets an InspectorWrapper.
         /// </summary>
         void IDTExtensibility2.OnConnection(object Application, ext_ConnectMode ConnectMode, object AddInInst, ref Array custom)
         {
@@ -23,7 +23,7 @@ namespace ElbeRia.OutlookAddin
             {
                 ErrorHandler.LogExceptionRecord += LogExceptionRecord;
                 outlookApplication = (OutlookApplication)Application;
-                outlookApplication.ItemSend += mySendItemEvent;
+                outlookApplication.ItemSend += Application_ItemSend;
                 SharedOutlookAddin.Instance.StartWrapping(outlookApplication, inspector => new InspectorWrapper(), OnWrappingSuccess);
             }
             catch (Exception ex)
@@ -39,7 +39,7 @@ namespace ElbeRia.OutlookAddin
                 SharedOutlookAddin.Instance.StopWrapping();
                 if (outlookApplication != null)
                 {
-                    outlookApplication.ItemSend -= mySendItemEvent;
+                    outlookApplication.ItemSend -= Application_ItemSend;
                     outlookApplication = null;
                 }
                 ErrorHandler.LogExceptionRecord -= LogExceptionRecord;

@@ -501,7 +501,7 @@ namespace ElbeRia.OutlookAddin
         /// ItemSend handler. Setting Cancel to true stops the send. Any exception not caught inside
         /// is handled at the end, and the mail still goes out unless it holds big-file placeholders.
         /// </summary>
-        void mySendItemEvent(object item, ref bool Cancel)
+        void Application_ItemSend(object item, ref bool Cancel)
         {
             try
             {
