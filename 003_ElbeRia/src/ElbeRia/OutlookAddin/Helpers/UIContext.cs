@@ -51,11 +51,11 @@ namespace ElbeRia.OutlookAddin.Helpers
             this._resolverWindow.Hide();
         }
 
-        public void ExecuteOnUiThread(Delegate method, params object[] paramters)
+        public void ExecuteOnUiThread(Delegate method, params object[] parameters)
         {
             // Blocks until the method has run on the window's thread. Exceptions thrown there
             // reach the caller.
-            _resolverWindow.Dispatcher.Invoke(method, paramters);
+            _resolverWindow.Dispatcher.Invoke(method, parameters);
         }
 
         public bool IsMainThread(Thread thread)
